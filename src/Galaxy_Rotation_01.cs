@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Galaxy_Rotation_01 : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		// Turns 10 degrees per second about Y, opposite to the positive sense.
+		transform.Rotate(Vector3.up * Time.deltaTime * -10);
+	}
+}
