@@ -304,6 +304,7 @@ public class DrareriaDensity : DensityInterface
 
 			// Must follow table creation, since the frequency jitter samples noise.
 			CalculateNoiseFrequencies ();
+			InitWorkingVariables ();
 
 
 			// Set only while identity, so a serialized rotation survives regeneration. Its axis
@@ -443,8 +444,8 @@ public class DrareriaDensity : DensityInterface
 					// it.
 					density += (float)(myPerlin.GetValue ((double)pos.x, (double)pos.y, (double)pos.z) * noiseStrengths [0]) - noiseStrengths [0] * 0.5f;
 			} else {
-					// Depends on InitWorkingVariables. While both splits are 0, every octave above
-					// 0 goes to the green-scaled branch.
+					// Split by InitWorkingVariables: the low octaves are warped by rot, and green
+					// scales the high ones.
 					for (int i = 0; i < noiseStrengths.Length; i++) {
 							if (i < lowFreqs) {
 									density += noise2.TrilinearSample (rot * pos * noiseFreqs [i]) * noiseStrengths [i];

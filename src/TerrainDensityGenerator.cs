@@ -50,7 +50,7 @@ public class TerrainDensityGenerator : MonoBehaviour {
 		for( int i = 0; i < size; i+=block_size) {
 			for( int j = 0; j < size; j+=block_size) {
 				for( int k = 0; k < size; k+=block_size) {
-					GameObject child = GameObject.CreatePrimitive(PrimitiveType.Cube);
+					GameObject child = GameObject.CreatePrimitive(PrimitiveType.Plane);
 					child.transform.parent = this.transform;
 					child.transform.localPosition = new Vector3(i * this.transform.localScale.x, j * this.transform.localScale.y, k * this.transform.localScale.z);
 					child.transform.localScale = this.transform.localScale;

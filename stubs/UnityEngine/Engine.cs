@@ -177,13 +177,15 @@ namespace UnityEngine
             {
                 foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
                 bool active = go.activeInHierarchy;
+                // Every component hears OnDestroy while its siblings are still there, then all go.
                 foreach (var c in go.components.ToArray()) Unhook(c, active);
+                foreach (var c in go.components) c.destroyed = true;
                 go.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 lock (sceneLock) objects.Remove(go);
                 persistent.Remove(go);
             }
-            else if (obj is Component c && !(c is Transform)) { Unhook(c, c.gameObject.activeInHierarchy); c.gameObject.components.Remove(c); }
+            else if (obj is Component c && !(c is Transform)) { Unhook(c, c.gameObject.activeInHierarchy); c.destroyed = true; c.gameObject.components.Remove(c); }
             else obj.destroyed = true;
         }
 
@@ -192,7 +194,6 @@ namespace UnityEngine
             if (active && c is Behaviour b && b.isEnabled) SendTo(c, "OnDisable", null, false);
             if (c.awoken) SendTo(c, "OnDestroy", null, false);
             if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-            c.destroyed = true;
         }
 
         internal static void Clear()

@@ -38,10 +38,12 @@ namespace UnityEngine
         }
 
         public static void Hold(params string[] keys) { foreach (string k in keys) Input.held.Add(k.ToLowerInvariant()); }
-        public static void Release(params string[] keys) { if (keys.Length == 0) Input.held.Clear(); foreach (string k in keys) Input.held.Remove(k.ToLowerInvariant()); }
+        public static void Release(params string[] keys) { foreach (string k in keys.Length == 0 ? new List<string>(Input.held).ToArray() : keys) Input.Release(k.ToLowerInvariant()); }
         public static void SetAxis(string axisName, float value) { Input.axes[axisName] = value; }
         public static void SetMousePosition(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); }
         public static void Click(string text) { GUI.PendingClick = text; }
         public static void Quit() { Engine.Quit(); }
+        // Any object of the scene by name, inactive ones included.
+        public static GameObject Find(string name) { return Engine.Objects().Find(g => g.name == name); }
     }
 }

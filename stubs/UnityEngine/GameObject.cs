@@ -16,6 +16,7 @@ namespace UnityEngine
         Transform tr;
         public string tag = "Untagged";
         public int layer;
+        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -32,7 +33,7 @@ namespace UnityEngine
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return active; } }
-        public bool activeInHierarchy { get { return !destroyed && !isAsset && active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
+        public bool activeInHierarchy { get { return !destroyed && !isAsset && active && (tr == null || tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
         public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)

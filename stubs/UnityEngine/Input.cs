@@ -13,6 +13,8 @@ namespace UnityEngine
         public static Vector3 mousePosition;
 
         internal static void NextFrame() { last = now; now = new HashSet<string>(held); }
+        // A key let go counts as up at once, so holding it again before the next frame is a new press.
+        internal static void Release(string key) { held.Remove(key); now.Remove(key); }
         static string Name(KeyCode key) { return key.ToString().ToLowerInvariant(); }
 
         public static bool GetKey(string name) { return now.Contains(name.ToLowerInvariant()); }

@@ -39,6 +39,7 @@ namespace UnityEngine
             if (obj == null) return;
             Engine.ScheduleDestroy(obj, Time.time + t);
         }
+        public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target) { Engine.Persist(target); }
 
