@@ -70,8 +70,18 @@ public static class Example
                 Frames(1);
                 EngineHost.Release("f");
                 break;
-            case "move": Need(w[1]).transform.position = new Vector3(F(w[2]), F(w[3]), F(w[4])); Frames(1); break;
-            case "look": Need(w[1]).transform.LookAt(Need(w[2]).transform); Frames(1); break;
+            case "move":
+                int n = w.Length;
+                Need(string.Join(" ", w[1..(n - 3)])).transform.position = new Vector3(F(w[n - 3]), F(w[n - 2]), F(w[n - 1]));
+                Frames(1);
+                break;
+            case "look":
+                // Names may hold spaces: the first split into two known names wins.
+                int k = Enumerable.Range(2, w.Length - 2).FirstOrDefault(i => Scenes.Find(string.Join(" ", w[1..i])) != null && Scenes.Find(string.Join(" ", w[i..])) != null);
+                if (k == 0) throw new ArgumentException("No objects named so in: " + rest);
+                Need(string.Join(" ", w[1..k])).transform.LookAt(Need(string.Join(" ", w[k..])).transform);
+                Frames(1);
+                break;
             case "set": Set(w); break;
             case "show": Show(rest); break;
             default:
@@ -116,15 +126,16 @@ public static class Example
         return (target, m);
     }
 
+    // set [NAME] COMPONENT.FIELD VALUE: the NAME (spaces allowed) runs up to the first COMPONENT.FIELD word.
     static void Set(string[] w)
     {
-        bool onObject = w.Length > 3;
-        var (target, m) = Member(onObject ? w[1] : null, w[onObject ? 2 : 1]);
-        string text = string.Join(" ", w.Skip(onObject ? 3 : 2));
+        int at = Array.FindIndex(w, 1, x => x.Contains('.') && char.IsLetter(x[0]) && Scenes.Find(x) == null);
+        if (at < 0 || at == w.Length - 1) throw new ArgumentException("Write set [NAME] COMPONENT.FIELD VALUE");
+        var (target, m) = Member(at > 1 ? string.Join(" ", w[1..at]) : null, w[at]);
         Type type = m is FieldInfo f ? f.FieldType : ((PropertyInfo)m).PropertyType;
-        object value = Parse(type, text);
+        object value = Parse(type, string.Join(" ", w.Skip(at + 1)));
         if (m is FieldInfo fi) fi.SetValue(target, value); else ((PropertyInfo)m).SetValue(target, value);
-        Console.WriteLine(w[onObject ? 2 : 1] + " = " + Format(value));
+        Console.WriteLine(w[at] + " = " + Format(value));
     }
 
     static object Parse(Type type, string text)

@@ -502,8 +502,11 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
                     { }
                     else
                     {
-                        // Sort by closest to player
-                        cellsToGen.Sort((x, y) => { float xd = (x - playerPosition).sqrMagnitude; return (xd.CompareTo((y - (playerPosition)).sqrMagnitude)); });
+                        // Sort by closest to player, from one copy of the static that Update rewrites,
+                        // under the lock that the other writers of the list take.
+                        Vector3 from = playerPosition;
+                        lock (cellsToGen)
+                        { cellsToGen.Sort((x, y) => { float xd = (x - from).sqrMagnitude; return (xd.CompareTo((y - (from)).sqrMagnitude)); }); }
 
                         lock (cellsToGen)
                         { check = cellsToGen[0]; }

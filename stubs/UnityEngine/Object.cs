@@ -8,15 +8,12 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-
     public class Object
     {
         internal volatile bool destroyed;
         string objectName = "";
         static int nextId;
         readonly int id = System.Threading.Interlocked.Increment(ref nextId);
-        public HideFlags hideFlags;
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
         public int GetInstanceID() { return id; }

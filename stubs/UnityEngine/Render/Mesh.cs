@@ -19,7 +19,7 @@ namespace UnityEngine
         public Vector2[] uv { get { return Copy(uv0); } set { uv0 = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(uv1); } set { uv1 = Copy(value); } }
         public Color[] colors { get { return Copy(cols); } set { cols = Copy(value); } }
-        public int[] triangles { get { return Copy(tris); } set { tris = Copy(value); } }
+        public int[] triangles { get { return Copy(tris); } set { tris = Copy(value); RecalculateBounds(); } }  // as in the engine, bounds follow
         public int vertexCount { get { return verts.Length; } }
 
         public void Clear()
