@@ -166,7 +166,6 @@ public static class Example
             var fields = c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => f.Name + "=" + Format(f.GetValue(c)));
             string state = c is Behaviour b ? (b.enabled ? "" : " (disabled)") : "";
             if (c is MeshFilter mf && mf.sharedMesh != null) fields = fields.Prepend("mesh=" + Format(mf.sharedMesh));
-            if (c is MeshCollider mc && mc.sharedMesh != null) fields = fields.Prepend("sharedMesh=" + Format(mc.sharedMesh));
             Console.WriteLine("  " + c.GetType().Name + state + ": " + string.Join(", ", fields));
         }
     }

@@ -22,7 +22,13 @@ public static partial class Scenes
         }
     }
 
-    public static GameObject Find(string name) { return EngineHost.Find(name); }
+    // NAME, or NAME#N for the Nth (from 0) of several objects of that name.
+    public static GameObject Find(string name)
+    {
+        int hash = name.LastIndexOf('#'), n;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) return EngineHost.Find(name.Substring(0, hash), n);
+        return EngineHost.Find(name);
+    }
 
     // A new object with its components, under parent (or at the root) at a local position.
     static GameObject Obj(string name, Transform parent, Vector3 position, params Type[] components)

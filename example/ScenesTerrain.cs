@@ -8,7 +8,8 @@ public static partial class Scenes
     // The paging terrain with its density source, saving, grass, and the player with the sculpt input.
     static void Terrain()
     {
-        GameObject player = Player(Start());
+        GameObject player = Player(Spawn());
+        Cam(player.transform, Vector3.zero);
         GameObject go = Inactive("Terrain");
         var terrain = go.AddComponent<DrareriaTerrain>();
         terrain.DensityProvider = AddDensity(go);
@@ -27,18 +28,23 @@ public static partial class Scenes
     // The octree terrain around the main camera: its root spans the object's scale.
     static void Octree()
     {
-        Cam(null, Start());
+        GameObject cam = Cam(null, Spawn());
         GameObject go = Inactive("Octree");
+        go.transform.position = new Vector3(0, Spawn().y - 12, 0);
         go.transform.localScale = Vector3.one * 64;
         var octree = go.AddComponent<DrareriaOctree>();
         octree.DensityProvider = AddDensity(go);
         octree.Materials = new[] { Blank() };
+        octree.playerController = cam.transform;
+        octree.UseMultiThreading = false;
         go.SetActive(true);
     }
 
+    // The dual-contour world paging around the player, who carries the main camera.
     static void DCWorldScene()
     {
         GameObject player = Player(new Vector3(8, 6, 8));
+        Cam(player.transform, Vector3.zero);
         var world = Obj("DCWorld", null, Vector3.zero, typeof(DCWorld)).GetComponent<DCWorld>();
         world.playerController = player.transform;
         world.Materials = new[] { Blank() };
@@ -54,10 +60,10 @@ public static partial class Scenes
         go.GetComponent<Renderer>().material = Blank();
     }
 
+    // The noise terrain, small: a 32-cube density in 16-cube blocks.
     static void Noise()
     {
-        GameObject player = Obj("Player", null, new Vector3(16, 40, 16), typeof(CharacterController));
-        player.tag = "Player";
+        GameObject player = Player(new Vector3(16, 40, 16));
         var gen = Obj("Noise", null, Vector3.zero, typeof(TerrainDensityGenerator)).GetComponent<TerrainDensityGenerator>();
         gen.PlayerController = player;
         gen.noiseStrengths = new[] { 8f, 4f, 2f };
@@ -68,23 +74,22 @@ public static partial class Scenes
     }
 
     // Above the surface that the density source gives near the origin.
-    static Vector3 Start() { return new Vector3(2, Density == "heightmap" ? 40 : Density == "texture" ? 28 : Density == "simple" ? 12 : -20, 2); }
+    static Vector3 Spawn() { return new Vector3(2, Density == "heightmap" ? 30 : Density == "texture" ? 26 : Density == "simple" ? 10 : -20, 2); }
 
-    // The player (tag Player) carrying the main camera.
     static GameObject Player(Vector3 position)
     {
         GameObject player = Obj("Player", null, position, typeof(CharacterController));
         player.tag = "Player";
-        Cam(player.transform, Vector3.zero);
         return player;
     }
 
     // The main camera with the sculpt input, looking down.
     static GameObject Cam(Transform parent, Vector3 position)
     {
-        GameObject cam = Obj("Camera", parent, position, typeof(Camera), typeof(DrareriaTouchBindings));
+        GameObject cam = Obj("Main Camera", parent, position, typeof(Camera), typeof(DrareriaTouchBindings));
         cam.tag = "MainCamera";
         cam.transform.localEulerAngles = new Vector3(90, 0, 0);
+        cam.GetComponent<DrareriaTouchBindings>().texturePaint = new Color(0.5f, 0.4f, 0.3f);
         return cam;
     }
 

@@ -1009,6 +1009,7 @@ public class VoxelBlock : MonoBehaviour
                             pos3D.z /= (myData.dimensions.z - GutterSize * 2);
                             pos3D = transform.TransformPoint(pos3D);
                             t = DoCubeSculpt(pos3D, camLine, right, up, sp.radius * .5f, sp, myValue);
+                            cubeDist = myValue - t;
                             break;
                         case SculptBrushShapes.Sphere:
                             {

@@ -581,8 +581,11 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 			if (blockDone < 8 && !AmSmallest)
 			{
 				// Starts building the missing children before throwing, so a later call can
-				// succeed.
-				CreateChildren();
+				// succeed; children already queued are not queued again.
+				if (childCount < 8)
+				{
+					CreateChildren();
+				}
 				throw new StillGeneratingBlocksException();
 			}
 			

@@ -260,6 +260,9 @@ namespace UnityEngine
                 {
                     if (!engine && (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)))) continue;
                     object v = f.GetValue(from);
+                    // As the engine's serializer does, a serialized array or list is never copied as null.
+                    if (v == null && !engine && f.FieldType.IsArray) v = Array.CreateInstance(f.FieldType.GetElementType(), 0);
+                    if (v == null && !engine && f.FieldType.IsGenericType && typeof(IList).IsAssignableFrom(f.FieldType)) v = Activator.CreateInstance(f.FieldType);
                     if (v == null || f.FieldType.IsValueType || v is string) { f.SetValue(to, v); continue; }
                     if (v is Object o) { f.SetValue(to, map.TryGetValue(o, out object m) ? m : o); continue; }
                     if (v is Array a)

@@ -2,6 +2,7 @@
 // hold input, click GUI buttons, read what was logged and drawn, and quit.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -43,7 +44,7 @@ namespace UnityEngine
         public static void SetMousePosition(float x, float y) { Input.mousePosition = new Vector3(x, y, 0); }
         public static void Click(string text) { GUI.PendingClick = text; }
         public static void Quit() { Engine.Quit(); }
-        // Any object of the scene by name, inactive ones included.
-        public static GameObject Find(string name) { return Engine.Objects().Find(g => g.name == name); }
+        // Any object of the scene by name, inactive ones included; index picks among several of that name.
+        public static GameObject Find(string name, int index = 0) { return Engine.Objects().Where(g => g.name == name).ElementAtOrDefault(index); }
     }
 }
