@@ -261,14 +261,14 @@ public class SpaceJobTests
             Game.Frames(2);
         }
         finally { Directory.SetCurrentDirectory(work); }
-        Assert.Equal(4, Directory.GetFiles(folder, "*.png").Length);
+        Assert.Equal(4, Directory.GetFiles(folder, "*.png").Length); // one for -, then one a frame from = to =
+        Directory.Delete(folder, true);
     }
 
     [Fact]
     public void Ambient_ObjectsTurnMoveActivateAndExpire()
     {
-        Game.Start("space");
-        Game.Frames(1);
+        Space.Start();
         Assert.NotEqual(Vector3.zero, Game.Find("Wanderer").transform.position);
         Assert.NotNull(Game.Find("Debris"));
         Assert.False(Game.Find("Beacon").activeSelf);
@@ -280,7 +280,7 @@ public class SpaceJobTests
         Assert.Equal(-40f, Mathf.Atan2(orbiter.z, orbiter.x) * Mathf.Rad2Deg, 0);
         Assert.Equal(-6f, Game.Find("Mover").transform.position.z, 1);
         Assert.Equal(121f, Quaternion.Angle(Quaternion.identity, Game.Find("Rotator").transform.rotation), 0);
-        Assert.NotEqual(1f, Game.Get<Light>("Directional Light").intensity);
+        Assert.NotEqual(1f, Game.Get<Light>("Directional Light").intensity); // DayCycle drives it from the clock
         Assert.True(Game.Find("Debris") == null);
         Assert.True(Game.Find("Beacon").activeSelf);
     }
