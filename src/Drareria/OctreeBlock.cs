@@ -479,9 +479,20 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 		block.CAN_MAKE_ASSETS = false;
 
 		int cellSize = DrareriaOctree.instance.CellSize;
+		StartCoroutine(
+			block.Go(DrareriaOctree.instance.Materials, 
+			         DrareriaOctree.instance.DensityProvider.GetDensityValueDelegate, 
+			         new Triplet(cellSize, cellSize, cellSize),
+			         DrareriaOctree.instance.GutterSize, 
+			         Color.white, 
+			         gc, 
+			         DrareriaOctree.instance.DynamicGeneration,
+			         (myLossyScale.x > SmallestTesselation)
+			)); 
+
 		// Starts at 1 and picks the first level whose threshold is at least the scale magnitude,
-		// using material x - 1. If none matches, the prefab material stays. Shadows are turned off
-		// from level 3 onward.
+		// using material x - 1. If none matches, the materials that Go set at once stay. Shadows
+		// are turned off from level 3 onward.
 		for(int x = 1; x < DrareriaOctree.instance.LODLevels.Length; x++)
 		{
 			if(transform.lossyScale.magnitude <= DrareriaOctree.instance.LODLevels[x])
@@ -495,17 +506,6 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 				break;
 			}
 		}
-
-		StartCoroutine(
-			block.Go(DrareriaOctree.instance.Materials, 
-			         DrareriaOctree.instance.DensityProvider.GetDensityValueDelegate, 
-			         new Triplet(cellSize, cellSize, cellSize),
-			         DrareriaOctree.instance.GutterSize, 
-			         Color.white, 
-			         gc, 
-			         DrareriaOctree.instance.DynamicGeneration,
-			         (myLossyScale.x > SmallestTesselation)
-			)); 
 	}
 
 	private void CreateChild (int index)
