@@ -14,18 +14,14 @@ namespace UnityEngine
         public Transform transform { get { return go.transform; } }
         public override string name { get { return go != null ? go.name : base.name; } set { if (go != null) go.name = value; else base.name = value; } }
         public string tag { get { return go.tag; } set { go.tag = value; } }
-        public bool CompareTag(string t) { return go.tag == t; }
 
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName) { go.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
-        public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
     }
 
@@ -75,19 +71,8 @@ namespace UnityEngine
             Engine.Step(co);
             return co;
         }
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine((IEnumerator)GetType().GetMethod(methodName, Engine.AnyInstance).Invoke(this, null));
-        }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.done = true; coroutines.Remove(routine); } }
-        public void StopCoroutine(IEnumerator routine) { coroutines.RemoveAll(c => { bool hit = c.stack.Contains(routine); if (hit) c.done = true; return hit; }); }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
 
         public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
-        public void CancelInvoke() { invokes.Clear(); }
-        public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
-        public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Key == methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

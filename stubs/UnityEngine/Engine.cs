@@ -16,13 +16,11 @@ namespace UnityEngine
         internal static readonly object sceneLock = new object();
         static readonly List<GameObject> objects = new List<GameObject>();
         static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
-        static readonly HashSet<GameObject> persistent = new HashSet<GameObject>();
         static readonly ConcurrentDictionary<(Type, string), MethodInfo[]> methods = new ConcurrentDictionary<(Type, string), MethodInfo[]>();
         internal static string pendingScene;
 
         internal static void Register(GameObject go) { lock (sceneLock) objects.Add(go); }
         internal static List<GameObject> Objects() { lock (sceneLock) return objects.Where(g => !g.destroyed).ToList(); }
-        internal static void Persist(Object o) { var go = o is Component c ? c.gameObject : o as GameObject; if (go != null) persistent.Add(go.transform.root.gameObject); }
 
         internal static Component Attach(GameObject go, Type type)
         {
@@ -134,7 +132,6 @@ namespace UnityEngine
 
         internal static void Frame()
         {
-            Time.frameCount++;
             Time.time += Time.deltaTime;
             Input.NextFrame();
             var scene = Objects();
@@ -183,7 +180,6 @@ namespace UnityEngine
                 go.destroyed = true;
                 if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
                 lock (sceneLock) objects.Remove(go);
-                persistent.Remove(go);
             }
             else if (obj is Component c && !(c is Transform)) { Unhook(c, c.gameObject.activeInHierarchy); c.destroyed = true; c.gameObject.components.Remove(c); }
             else obj.destroyed = true;
@@ -198,7 +194,7 @@ namespace UnityEngine
 
         internal static void Clear()
         {
-            foreach (var go in Objects().Where(g => g.transform.parent == null && !persistent.Contains(g))) DestroyNow(go);
+            foreach (var go in Objects().Where(g => g.transform.parent == null)) DestroyNow(go);
             destroys.Clear();
         }
 
@@ -208,7 +204,7 @@ namespace UnityEngine
         }
 
         // Instantiate: a copy of the object tree; serialized fields are copied, references inside the tree remapped.
-        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent)
+        internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!(original is GameObject) && !(original is Component)) return (Object)CopyObject(original);
             GameObject src = original is Component oc ? oc.gameObject : (GameObject)original;
@@ -221,7 +217,6 @@ namespace UnityEngine
             copy.name = src.name + "(Clone)";
             Transform t = copy.transform;
             t.localPosition = src.transform.localPosition; t.localRotation = src.transform.localRotation; t.localScale = src.transform.localScale;
-            if (parent != null) t.SetParent(parent, false);
             if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
             if (!wasBuilding)
             {

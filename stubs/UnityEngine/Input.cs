@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, E = 101, F = 102, Mouse0 = 323, Mouse1 = 324 }
-
     public static class Input
     {
         internal static readonly HashSet<string> held = new HashSet<string>();
@@ -15,12 +13,9 @@ namespace UnityEngine
         internal static void NextFrame() { last = now; now = new HashSet<string>(held); }
         // A key let go counts as up at once, so holding it again before the next frame is a new press.
         internal static void Release(string key) { held.Remove(key); now.Remove(key); }
-        static string Name(KeyCode key) { return key.ToString().ToLowerInvariant(); }
 
         public static bool GetKey(string name) { return now.Contains(name.ToLowerInvariant()); }
-        public static bool GetKey(KeyCode key) { return GetKey(Name(key)); }
         public static bool GetKeyDown(string name) { name = name.ToLowerInvariant(); return now.Contains(name) && !last.Contains(name); }
-        public static bool GetKeyDown(KeyCode key) { return GetKeyDown(Name(key)); }
         public static bool GetMouseButton(int button) { return GetKey("mouse" + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown("mouse" + button); }
         public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
@@ -33,6 +28,5 @@ namespace UnityEngine
         public static float smoothDeltaTime { get { return deltaTime; } }
         public static float time { get; internal set; }
         public static float realtimeSinceStartup { get { return time; } }
-        public static int frameCount { get; internal set; }
     }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
         readonly int id = System.Threading.Interlocked.Increment(ref nextId);
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public int GetInstanceID() { return id; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return id; }
@@ -38,13 +37,9 @@ namespace UnityEngine
         }
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
         public static void DestroyImmediate(Object obj) { if (obj != null) Engine.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { Engine.Persist(target); }
 
-        public static Object Instantiate(Object original) { return Engine.Clone(original, null, null, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation, null); }
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Clone(original, null, null, parent); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Clone(original, null, null, null); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Clone(original, position, rotation, null); }
+        public static Object Instantiate(Object original) { return Engine.Clone(original, null, null); }
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Engine.Clone(original, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }

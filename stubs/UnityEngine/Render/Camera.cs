@@ -12,10 +12,10 @@ namespace UnityEngine
         {
             get
             {
-                if (cachedMain != null && cachedMain.isActiveAndEnabled && cachedMain.CompareTag("MainCamera")) return cachedMain;
+                if (cachedMain != null && cachedMain.isActiveAndEnabled && cachedMain.tag == "MainCamera") return cachedMain;
                 cachedMain = null;
                 foreach (Camera c in FindObjectsOfType<Camera>())
-                    if (c.enabled && c.CompareTag("MainCamera")) return cachedMain = c;
+                    if (c.enabled && c.tag == "MainCamera") return cachedMain = c;
                 return null;
             }
         }
