@@ -923,7 +923,7 @@ public class VoxelBlock : MonoBehaviour
         // factor of 1.125.
         float massiveScale = (myData.dimensions.x / (myData.dimensions.x - GutterSize * 2));
         
-        Vector3 halfRefinedScale = Vector3.one.normalized * massiveScale * .5f;
+        Vector3 halfRefinedScale = Vector3.one * massiveScale * .5f;
 
         halfRefinedScale.Scale(transform.lossyScale);
 

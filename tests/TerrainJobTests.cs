@@ -48,7 +48,7 @@ public class TerrainJobTests
 
     // The terrain once the block under the player and its neighbours are built and linked to all
     // theirs (a sculpt waits for that).
-    static VoxelBlock Ground(bool keepFiles = false)
+    internal static VoxelBlock Ground(bool keepFiles = false)
     {
         Start("terrain", "drareria", keepFiles);
         Func<VoxelBlock, bool> linked = b => b.neighbors.Count == 26;

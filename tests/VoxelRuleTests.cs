@@ -282,6 +282,25 @@ public class VoxelRuleTests
     }
 
     [Fact]
+    public void SculptReachesANeighbourThroughItsGutter()
+    {
+        // An 8-unit block samples 12 cells with a gutter of 2: its box reaches 6 units each way, so
+        // a brush past its face but within its gutter has an impact on it, and one beyond does not.
+        VoxelBlock block = Block(Terrain<Simple>(), 0, 0, 0);
+        Assert.True(block.SculptHasImpact(new SculptParameters { point = new Vector3(5.5f, 0, 0), radius = 1 }));
+        Assert.False(block.SculptHasImpact(new SculptParameters { point = new Vector3(7.5f, 0, 0), radius = 1 }));
+
+        // Digging through a block's floor in the terrain scene and building again: the blocks agree
+        // on their shared cells, so the crater refills and the camera's ray meets its ground.
+        TerrainJobTests.Ground();
+        Game.Press("mouse0", 20);
+        Game.Frames(30);
+        Game.Press("mouse1", 10);
+        RaycastHit ground;
+        Assert.True(Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out ground, 1000));
+    }
+
+    [Fact]
     public void TripletAndTrilinearSampleAtTheEdges()
     {
         // Whole cells floor: a point just below zero lies in cell -1, and equal cells are one key.
