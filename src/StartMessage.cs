@@ -15,16 +15,15 @@ public class StartMessage : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	
-		
+		displayTime -= Time.deltaTime;
 	}
 	
 	void OnGUI()
 	{
 		if(displayTime > 0)
 		{
-			// Counts down by frame time on each OnGUI call; disabling the component stops the
-			// label.
-			displayTime -= Time.deltaTime;
+			// Update counts down once a frame, as OnGUI runs for each GUI event; disabling the
+			// component stops the label.
 			GUI.Label(new Rect(Screen.width * 0.5f - 100, Screen.height*0.5f - 100, 200, 200) , Message, style); 
 		}
 		else

@@ -31,7 +31,7 @@ public class flyai : MonoBehaviour
             if (Random.Range(0f,2f)>1.99f)
             { 
                 rotateship = new Vector3(Random.Range(0f,5f), Random.Range(0f, 5f), Random.Range(0f, 5f));
-                moveship = new Vector3(0f, Random.Range(-2.5f,-2.5f), Random.Range(0f, 5f));
+                moveship = new Vector3(0f, Random.Range(-2.5f, 2.5f), Random.Range(0f, 5f));
             }
             transform.Rotate(rotateship * Time.deltaTime);
             transform.Translate(moveship * Time.deltaTime);

@@ -87,8 +87,8 @@ public class targetingSystem : MonoBehaviour
         // pruned each frame, while waypoints are not.
         enemyTargets = new List<GameObject>();
         addEnemyTargets();
-        // With noTarget still false, both counter branches leave the index at 1. The noTarget set
-        // below is overwritten by the U key on the first Update.
+        // With nothing selected yet, the counter starts the index at 1. The noTarget set below is
+        // overwritten by the U key on the first Update; the counter also resets while nothing is selected.
         trgtIndex = trgtIndexCounter();
         noTarget = true;
 
@@ -270,7 +270,7 @@ public class targetingSystem : MonoBehaviour
     public int trgtIndexCounter()
     {
         //Select nearest enemy if no target selected
-        if (noTarget)
+        if (noTarget || !selectedEnemyTarget)
             {
             //Force array into nearest selected
                 trgtIndex = 1;
@@ -671,7 +671,7 @@ public class targetingSystem : MonoBehaviour
     public int indexCounter()
     {
         //Select nearest waypoint if no waypoint selected
-        if (noWaypoint)
+        if (noWaypoint || !selectedWaypoint)
         {
             //Force array into nearest selected
             index = 1;

@@ -36,11 +36,18 @@ public class useturret : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies creditsToAdd unconditionally; with no balance check, a negative value can take
-    /// credits below zero.
+    /// Applies creditsToAdd; a negative value is a price, refused while the balance can't cover it.
     /// </summary>
     public void PickUpItem()
     {
+        if (theCreditScript.theCredits < ((creditsToAdd) * -1))
+        {
+            if (fullSound)
+            {
+                PlayAudioAtPos.PlayClipAt(fullSound, myTransform.position, 0.75f, 1.0f, 1.0f, 1.0f, 500.0f);
+            }
+            return;
+        }
 
         theCreditScript.theCredits = theCreditScript.theCredits + creditsToAdd;
         // Receives the whole new balance, not the change.

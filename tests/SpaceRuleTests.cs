@@ -37,7 +37,8 @@ public class SpaceRuleTests
         damageSystem d = Space.Of<damageSystem>();
         d.shieldRechargeRate = 0;
         d.shieldPoints = d.hullPoints = 100;
-        string[] shops = { "shieldShop", "hullShop", "minigunShop", "engineShop", "containerShop", "AmmoShop", "RegenerateConsole" };
+        string[] shops = { "shieldShop", "hullShop", "minigunShop", "engineShop", "containerShop", "AmmoShop", "RegenerateConsole", "TurretConsole" };
+        Game.Get<useturret>("TurretConsole").creditsToAdd = -25;
         Vector3 drone = Game.Find("DRN-03").transform.position;
         theCreditScript.theCredits = 9;
         foreach (string shop in shops) Game.Use(shop);
@@ -47,7 +48,7 @@ public class SpaceRuleTests
         Assert.Equal(5f, Space.Of<engineForce>().maxSpeed);
         Assert.False(Game.Find("ShipContainer").activeSelf);
         Assert.Equal(drone, Game.Find("DRN-03").transform.position);
-        theCreditScript.theCredits = 10 + 20 + 30 + 40 + 50 + 15 + 20;
+        theCreditScript.theCredits = 10 + 20 + 30 + 40 + 50 + 15 + 20 + 25;
         foreach (string shop in shops) Game.Use(shop);
         Assert.Equal(0, theCreditScript.theCredits);
         Assert.True(d.shieldPoints == 500 && d.hullPoints == 500);
@@ -100,6 +101,11 @@ public class SpaceRuleTests
         Game.Press("u");
         Assert.True(targeting.getSelectedTarget() == null);
         Assert.False(Game.Get<Image>("TargetBox").enabled);
+        Game.Frames(1);
+        Game.Press("t"); // after a deselect, T starts again from the nearest
+        Assert.Equal("DRN-02", targeting.getSelectedTarget().name);
+        Game.Press("g"); // nothing selected: the nearest
+        Assert.Equal("AmmoDepot", targeting.selectedWaypoint.name);
         Game.Press("g");
         Assert.Equal("HomeBase", targeting.selectedWaypoint.name);
         Game.Press("g");
@@ -108,6 +114,9 @@ public class SpaceRuleTests
         Game.Press("j");
         Assert.True(targeting.selectedWaypoint == null);
         Assert.False(Game.Get<Image>("WaypointBox").enabled);
+        Game.Frames(1);
+        Game.Press("g");
+        Assert.Equal("AmmoDepot", targeting.selectedWaypoint.name);
     }
 
     [Fact]
