@@ -121,9 +121,10 @@ public class DrareriaDensity : DensityInterface
 			return;
 		}
 		// GetPixels throws UnityException on a non-readable texture; it is logged, not rethrown,
-		// and paintData keeps its previous contents.
+		// and paintData keeps its previous contents and dimensions.
 		try {
 		paintData = worldPainting.GetPixels ();
+		paintDimensions = new Vector2 (worldPainting.width, worldPainting.height);
 		}
 		catch (UnityEngine.UnityException e)
 		{
@@ -131,7 +132,6 @@ public class DrareriaDensity : DensityInterface
 			                      + "You can make the texture readable " 
 			                     + "in the Texture Import Settings.\n"+e.Message);
 		}
-		paintDimensions = new Vector2 (worldPainting.width, worldPainting.height);
 
 	}
 
@@ -232,8 +232,9 @@ public class DrareriaDensity : DensityInterface
     private void Awake ()
     {
 
-		// An identity rotation makes PreGenerate pick a fresh warp rotation.
-		if(noiseStrengths == null)
+		// A rotation never set (all zero) becomes identity, which makes PreGenerate pick a fresh
+		// warp rotation.
+		if(rot.Equals(new Quaternion()))
 		{
 				rot = Quaternion.identity;
 		}
@@ -384,8 +385,8 @@ public class DrareriaDensity : DensityInterface
 					if (Shape == DensityFunction.Planet) {
 							myColor = GetElementBilinear (paintData, paintDimensions,
 			                                      Mathf.PingPong (0.5f * (Mathf.Atan2 ((pos.x) * PaintingSampleRate,
-			                                                                    (pos.z) * PaintingSampleRate) + Mathf.PI) / Mathf.PI, .98f),
-			                                      Mathf.PingPong ((pos.y) * PaintingSampleRate, .98f));
+			                                                                    (pos.z) * PaintingSampleRate) + Mathf.PI) / Mathf.PI, .98f) * paintDimensions.x,
+			                                      Mathf.PingPong ((pos.y) * PaintingSampleRate, .98f) * paintDimensions.y);
 					} else {
 							// Non-planet shapes tile the painting by mirroring, with z flipped.
 							myColor = GetElementBilinear (paintData, paintDimensions,
@@ -449,7 +450,7 @@ public class DrareriaDensity : DensityInterface
 					for (int i = 0; i < noiseStrengths.Length; i++) {
 							if (i < lowFreqs) {
 									density += noise2.TrilinearSample (rot * pos * noiseFreqs [i]) * noiseStrengths [i];
-							} else if (i > highFreqs) {
+							} else if (i >= highFreqs) {
 									density += noise3.TrilinearSample (
 			pos * noiseFreqs [i]) * noiseStrengths [i] * myColor.g;
 							} else {
@@ -481,10 +482,10 @@ public class DrareriaDensity : DensityInterface
 				float yWeight = y - y_low;
 
 				UnityEngine.Color left_low, right_low, left_high, right_high;
-				left_low = source [x_low * (int)sourceDim.y + y_low];
-				right_low = source [x_high * (int)sourceDim.y + y_low];
-				left_high = source [x_low * (int)sourceDim.y + y_high];
-				right_high = source [x_high * (int)sourceDim.y + y_high];
+				left_low = source [y_low * (int)sourceDim.x + x_low];
+				right_low = source [y_low * (int)sourceDim.x + x_high];
+				left_high = source [y_high * (int)sourceDim.x + x_low];
+				right_high = source [y_high * (int)sourceDim.x + x_high];
 
 
 

@@ -89,6 +89,23 @@ public class TerrainJobTests
         float[] rocks = Enumerable.Range(0, 200).Select(i => new Vector3(i * 0.37f, i * 0.53f, i * 0.71f)).Select(p => at(DrareriaDensity.DensityFunction.Rocks, p) - at(DrareriaDensity.DensityFunction.Caves, p)).ToArray();
         Assert.Equal(-8, rocks.Min(), 3);
         Assert.InRange(rocks.Max(), 0, 4);
+        // A painting 8 wide and 4 high, white on its right half, steers the density as no painting
+        // does where it is white: pixel (6, 2) at x and -z for Flat, at longitude and y for Planet.
+        var paint = new Texture2D(8, 4);
+        for (int i = 0; i < 32; i++) paint.SetPixel(i % 8, i / 8, i % 8 < 4 ? Color.black : Color.white);
+        foreach (var (shape, p) in new[] { (DrareriaDensity.DensityFunction.Flat, new Vector3(6, 0, 2)), (DrareriaDensity.DensityFunction.Planet, new Vector3(1, 0.5f, 0)) })
+        {
+            float plain = at(shape, p);
+            density.WorldPainting = paint;
+            Assert.Equal(plain, at(shape, p), 3);
+            density.WorldPainting = null;
+        }
+        // The low octaves turn by WarpAngle: a new density turned by none differs.
+        var still = new GameObject("Still");
+        still.SetActive(false);
+        still.AddComponent<DrareriaDensity>().WarpAngle = 0;
+        still.SetActive(true);
+        Assert.NotEqual(at(DrareriaDensity.DensityFunction.Flat, Vector3.one * 50), still.GetComponent<DrareriaDensity>().GetDensityValueDelegate(Vector3.one * 50));
         // Perlin noise replaces the octaves.
         float octaves = at(DrareriaDensity.DensityFunction.Flat, Vector3.one);
         density.UsePerlin = true;
@@ -328,8 +345,8 @@ public class TerrainJobTests
     {
         // The block's mesh lies in its local unit cube, as BuildMeshCallback's TranslateAndScaleGeometry puts it.
         Start("terrain");
-        Until(() => Meshed("(0, -4, 0)"), "block built");
-        VoxelBlock block = Game.Get<VoxelBlock>("(0, -4, 0)");
+        Until(() => Meshed("(1, -4, -4)"), "block built");
+        VoxelBlock block = Game.Get<VoxelBlock>("(1, -4, -4)");
         Mesh mesh = MeshOf(block.gameObject);
         Vector3[] v = mesh.vertices;
         int[] t = mesh.triangles;
