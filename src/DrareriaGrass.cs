@@ -120,9 +120,16 @@ public class DrareriaGrass : MonoBehaviour {
 				TangentSolver.Solve(m);
 				mf.sharedMesh = m;
 				// Remove before Add replaces the null placeholder reserved in CheckGridSquares,
-				// because Add throws on an existing key.
+				// because Add throws on an existing key. Grass from an earlier sweep of the same
+				// square goes, mesh and all.
 				lock(gridSquares)
 				{
+					GameObject old;
+					if(gridSquares.TryGetValue(id,out old) && old != null)
+					{
+						Destroy(old.GetComponent<MeshFilter>().sharedMesh);
+						Destroy(old);
+					}
 					gridSquares.Remove(id);
 					gridSquares.Add(id,go);
 				}
@@ -232,7 +239,11 @@ public class DrareriaGrass : MonoBehaviour {
 					// we queue up the destroy methods, at least the low priority ones...
 					Loom.RunLowPriority (delegate() {
 						if(go!=null)
+						{
+							// The mesh made in BuildMeshForVerts does not go with its GameObject.
+							Destroy(go.GetComponent<MeshFilter>().sharedMesh);
 							Destroy(go);
+						}
 					});
 				}
 			}
@@ -364,7 +375,7 @@ public class DrareriaGrass : MonoBehaviour {
 			for(int i = j; i< j+3;i++)
 			{
 				normal += normals[tris[i]]*0.334f;
-				centroid += verts[tris[i]]*0.334f;
+				centroid += verts[tris[i]]/3f;
 			}
 			centroid = TransformPoint.MultiplyPoint3x4(centroid);
 			normal = TransformDir*normal;
@@ -399,7 +410,7 @@ public class DrareriaGrass : MonoBehaviour {
 			for(int i = j; i< j+3;i++)
 			{
 				normal += normals[tris[i]]*0.334f;
-				centroid += verts[tris[i]]*0.334f;
+				centroid += verts[tris[i]]/3f;
 			}
 			centroid = TransformPoint.MultiplyPoint3x4(centroid);
 			normal = TransformDir*normal;

@@ -118,7 +118,7 @@ public class DrareriaOctree : DrareriaTerrain
             {
                 LODLevels[ii] = 0f;
             }
-            if (Materials[0] != null)
+            if (Materials != null && Materials.Length > 0 && Materials[0] != null)
             {
                 LODMaterials[ii] = new Material(Materials[0]);
                 LODMaterials[ii].SetFloat("_CutOff", ii == 0 ? 0.000001f : LODDistances[ii]*0.8f);
@@ -276,12 +276,15 @@ public class DrareriaOctree : DrareriaTerrain
         {
             updateTimer = WorldUpdateTime;
             queueBusy = true;
+            // One copy of the position that Update rewrites each frame keeps the worker's comparer
+            // consistent.
+            Vector3 from = _prevLoc;
             Loom.RunAsync(() =>
             {
                 lock (UpdateQueue)
                 {
                     UpdateQueue.Sort((Tuple<Vector3, float, Action> x, Tuple<Vector3, float, Action> y)
-                        => { return x.Second == y.Second ? (x.First - _prevLoc).sqrMagnitude.CompareTo((y.First - _prevLoc).sqrMagnitude) : y.Second.CompareTo(x.Second); }
+                        => { return x.Second == y.Second ? (x.First - from).sqrMagnitude.CompareTo((y.First - from).sqrMagnitude) : y.Second.CompareTo(x.Second); }
                     );
                 }
                 queueBusy = false;
@@ -293,7 +296,7 @@ public class DrareriaOctree : DrareriaTerrain
             float timeDisp = Time.deltaTime;
             timeDisp = timeDisp > 0 ? timeDisp : 1;
             int countMax = Mathf.CeilToInt(0.1f / timeDisp) + Loom.Current.maxThreadQueue / 4;
-            for (int ii = 0; ii < Math.Min(countMax, UpdateQueue.Count); ++ii)
+            for (int ii = 0, count = Math.Min(countMax, UpdateQueue.Count); ii < count; ++ii)
             {
                 Tuple<Vector3, float, Action> newThing;
                 lock (UpdateQueue)

@@ -334,10 +334,11 @@ public class TerrainJobTests
         Assert.NotEqual(wind, Shader.GetGlobalVector("_Wind"));
         Assert.Equal(Game.Get<DrareriaGrass>("Grass").Wind.w, Shader.GetGlobalVector("_Wind").w);
 
-        // 100 units on, the squares left behind are culled.
+        // 100 units on, the squares left behind are culled, their meshes too.
         var planted = grass.Cast<Transform>().Select(t => t.gameObject).ToList();
+        var meshes = planted.Select(g => MeshOf(g)).ToList();
         player.position = new Vector3(120, -20, 2);
-        Until(() => planted.All(g => g == null), "grass culled", 600);
+        Until(() => planted.All(g => g == null) && meshes.All(m => m == null), "grass culled", 600);
     }
 
     [Fact]

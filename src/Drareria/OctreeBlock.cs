@@ -395,9 +395,10 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 			OctreeBlock ob = transform.GetChild( childno ).GetComponent<OctreeBlock>();
 			if ( ob != null)
 			{		
-				// Relies on the "(x,y,z)" name written by CreateMe. A negative coordinate maps to
-				// 0, otherwise 1. If two children map to the same octant, only the first is kept.
-				Vector3 id = SavableTerrain.GetVector3(ob.gameObject.name);
+				// CreateMe puts a child a quarter of this block off its centre on each axis (its
+				// name holds its world position). A negative coordinate maps to 0, otherwise 1. If
+				// two children map to the same octant, only the first is kept.
+				Vector3 id = ob.transform.localPosition;
 				
 				int sx = (id.x < 0)?0:1;
 				int sy = (id.y < 0)?0:1;
