@@ -259,8 +259,9 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
     // being generated so we don't do them twice. This is that thing.
     List<Vector3> workingStack;
 
-    // Keeps track of how many blocks are being generated
-    int buildingBlockCount = 0;
+    // Keeps track of how many blocks are being generated; volatile, so that Save's wait reads it
+    // afresh on each pass.
+    volatile int buildingBlockCount = 0;
 
     // The prefab of the game object containing a voxel block script
     [HideInInspector]
@@ -433,10 +434,13 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
     private void NotifyChildBirth(KeyValuePair<Vector3, VoxelBlock> block)
     {
-        // A key already mapped keeps its first block.
-        if (pagingCells.ContainsKey(block.Key) == false)
+        // A key already mapped keeps its first block. Locked, as the worker loops read the map.
+        lock (pagingCells)
         {
-            pagingCells.Add(block.Key, block.Value);
+            if (pagingCells.ContainsKey(block.Key) == false)
+            {
+                pagingCells.Add(block.Key, block.Value);
+            }
         }
     }
 
@@ -528,8 +532,8 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
                             { cellsToGen.Remove(check); }
 
                             // This is incremented on the worker and decremented by GenerateNewCell
-                            // on the main thread.
-                            buildingBlockCount++;
+                            // on the main thread, each atomically.
+                            System.Threading.Interlocked.Increment(ref buildingBlockCount);
 
                             // This copies the key because the loop keeps overwriting check before
                             // the queued action runs.
@@ -598,8 +602,14 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
                     Vector3 key = offset + _playerPosition;
 
-                    // If no key, create key (if we need to generate, will be caught by loop)
-                    if (!pagingCells.ContainsKey(key) && !workingStack.Contains(key))
+                    // If no key, create key (if we need to generate, will be caught by loop). The
+                    // main thread adds and removes cells under these locks.
+                    bool known;
+                    lock (pagingCells)
+                    { known = pagingCells.ContainsKey(key); }
+                    lock (workingStack)
+                    { known = known || workingStack.Contains(key); }
+                    if (!known)
                     {
                         // Cells already built or being built are skipped.
                         InsertInCellsToGen(key, _playerPosition);
@@ -752,7 +762,7 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
 
         // This frees a build slot only after Go has finished.
-        buildingBlockCount--;
+        System.Threading.Interlocked.Decrement(ref buildingBlockCount);
 
         yield break;
     }
