@@ -916,19 +916,24 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
     public override void Save()
     {
         while (buildingBlockCount > 0) { /* Wait until all background tasks are completed */ }
-        // CellGenLoop idles while the count is at BUILD_NUM, so no new build starts during the
-        // save.
-        buildingBlockCount = BUILD_NUM;
+        // CellGenLoop idles while the count is at BUILD_NUM, until Update raises BUILD_NUM past
+        // it. The same amount comes off at the end, so builds started meanwhile keep their count.
+        int held = BUILD_NUM;
+        System.Threading.Interlocked.Add(ref buildingBlockCount, held);
 
         Debug.Log("Saving all cells...");
 
-        foreach (KeyValuePair<Vector3, VoxelBlock> kv in pagingCells)
+        // A copy taken under the lock, as the main thread adds and removes cells while this runs.
+        KeyValuePair<Vector3, VoxelBlock>[] cells;
+        lock (pagingCells)
+        { cells = pagingCells.ToArray(); }
+        foreach (KeyValuePair<Vector3, VoxelBlock> kv in cells)
         {
             kv.Value.Save();
         }
 
         Debug.Log("SaveAllCells done!");
-        buildingBlockCount = 0;
+        System.Threading.Interlocked.Add(ref buildingBlockCount, -held);
     }
 
     #endregion
