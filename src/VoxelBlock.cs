@@ -760,7 +760,11 @@ public class VoxelBlock : MonoBehaviour
 
                 if (ActiveLOD == -1)
                 {
+                    // The unload dropped the level: the mesh is built again at the new one.
                     ReloadMe();
+                    ActiveLOD = newLOD;
+                    DIRTY = true;
+                    return;
                 }
 
                 if (meshLODs[ActiveLOD] != null)
@@ -832,7 +836,8 @@ public class VoxelBlock : MonoBehaviour
                 Loom.RunAsync(() =>
                 {
                     // SAVE is forced on so the voxels are written even when nothing was edited.
-                    // The GameObject is destroyed only after the write finishes.
+                    // The GameObject is destroyed only after the write finishes; a failed write
+                    // (SAVE still set) keeps the block, which comes back at level 0 with its voxels.
                     SAVE = true;
                     Save();
                     if (this == null)
@@ -841,6 +846,13 @@ public class VoxelBlock : MonoBehaviour
                     }
                     Loom.QueueOnMainThread(() =>
                     {
+                        if (SAVE)
+                        {
+                            ReloadMe();
+                            ActiveLOD = 0;
+                            DIRTY = true;
+                            return;
+                        }
                         try
                         {
                             // Destroy cannot be used outside play mode, so edit mode uses

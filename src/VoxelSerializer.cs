@@ -172,10 +172,15 @@ public class VoxelSerializer : ISerializable
         catch (Exception e)
         {
             Debug.LogWarning(e.StackTrace + ", " + e.Message);
+            // The caller learns of the failed write, so it keeps the data.
+            throw;
         }
-        if (myOut != null)
+        finally
         {
-            myOut.Close();
+            if (myOut != null)
+            {
+                myOut.Close();
+            }
         }
     }
 

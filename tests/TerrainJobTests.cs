@@ -72,10 +72,16 @@ public class TerrainJobTests
         Assert.Same(terrain, block.transform.parent);
 
         // 200 units on, the old blocks are beyond the unload distance: they go, each saved to its file,
-        // and blocks are built around the player's new place.
+        // and blocks are built around the player's new place. A block whose file can't be written
+        // stays until it can be.
+        string file = Path.Combine(Application.persistentDataPath, "terrain(0 -4 0).vox");
+        Directory.CreateDirectory(file);
         player.position = new Vector3(200, -20, 2);
+        Until(() => !block.GetComponent<Renderer>().enabled, "far block unloading");
+        Until(() => block != null && block.GetComponent<Renderer>().enabled, "block kept");
+        Directory.Delete(file);
         Until(() => Game.Find("(0, -4, 0)") == null, "far block unloaded");
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "terrain(0 -4 0).vox")));
+        Assert.True(File.Exists(file));
         Until(() => Game.Find("(24, -4, -1)") != null, "blocks around the new place");
 
         // DrareriaDensity's shapes add to the same warped noise (Caves is the noise alone): ground at
