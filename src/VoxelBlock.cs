@@ -437,10 +437,21 @@ public class VoxelBlock : MonoBehaviour
                             EndGo(true, GC, noCollider);
                         }
                     }
+                    else if (GC != null)
+                    {
+                        // No file, no asset and no generating: the block stays without a mesh.
+                        GC(this, false);
+                    }
                 }
-                else
+                else if (myData != null)
                 {
                     EndGo(true, GC, noCollider);
+                }
+                else if (GC != null)
+                {
+                    // A cached mesh asset brings no voxels: nothing is built, and the block shows
+                    // that mesh.
+                    GC(this, true);
                 }
             }
             else
@@ -564,7 +575,9 @@ public class VoxelBlock : MonoBehaviour
         }
         else if(GC != null)
         {
-            GC(this, false);
+            // Nothing to rebuild, as when LateUpdate built the mesh first: the caller learns
+            // whether the block has one.
+            GC(this, myData != null && myData.HasMesh);
         }
     }
 

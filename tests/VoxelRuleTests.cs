@@ -60,7 +60,8 @@ public class VoxelRuleTests
         return terrain;
     }
 
-    // A block built as DrareriaTerrain.GenerateNewCell builds one, run until its mesh is made.
+    // A block built as DrareriaTerrain.GenerateNewCell builds one, run until Go's callback reports
+    // its mesh.
     static VoxelBlock Block(DrareriaTerrain terrain, int x, int y, int z)
     {
         var child = (GameObject)Object.Instantiate(Resources.Load("block_prefab"));
@@ -71,14 +72,14 @@ public class VoxelRuleTests
         child.tag = "Sculptable";
         VoxelBlock block = child.GetComponent<VoxelBlock>();
         terrain.SetVoxelBlockParams(block);
-        bool done = false;
+        bool? meshed = null;
         terrain.StartCoroutine(block.Go(terrain.Materials, terrain.DensityProvider.GetDensityValueDelegate,
-            new Triplet(terrain.CellSize, terrain.CellSize, terrain.CellSize), terrain.GutterSize, Color.white, (b, mesh) => done = true));
-        for (int i = 0; i < 30 && !done; i++)
+            new Triplet(terrain.CellSize, terrain.CellSize, terrain.CellSize), terrain.GutterSize, Color.white, (b, mesh) => meshed = mesh));
+        for (int i = 0; i < 30 && meshed == null; i++)
         {
             Game.Frames(1);
         }
-        Assert.True(done, "block built");
+        Assert.True(meshed, "block built with a mesh");
         return block;
     }
 
