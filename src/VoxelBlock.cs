@@ -553,11 +553,16 @@ public class VoxelBlock : MonoBehaviour
         if (this != null && DIRTY && myData != null && myData.oneDMap != null)
         {
             // DIRTY is cleared first so LateUpdate does not start the same rebuild again. Every
-            // cached LOD is dropped because it was built from the old voxels.
+            // other cached LOD is freed because it was built from the old voxels; the active one
+            // is rebuilt in place.
             DIRTY = false;
             for (int i = 0; i < meshLODs.Length; i++)
             {
-                meshLODs[i] = null;
+                if (i != ActiveLOD)
+                {
+                    Destroy(meshLODs[i]);
+                    meshLODs[i] = null;
+                }
             }
 
             if (ActiveLOD < LODLevels || !EnableLOD)
@@ -612,21 +617,28 @@ public class VoxelBlock : MonoBehaviour
             }
 
             // The march callback only receives the mesh, so the level, grid size and caller
-            // callback are kept in fields. A second build started before the first callback runs
-            // overwrites them.
+            // callback are kept in fields. A threaded build sets them again just before its own
+            // callback, so a second build started meanwhile does not mix them up.
             _lod2build = LOD2Build;
             _lodDim = dim;
             _buildMeshCallback = GC;
 
             if (Application.isPlaying && UseMultiThread)
             {
+                MarchingCubes.MarchCallback callback = (ref Mesh m, bool u) =>
+                {
+                    _lod2build = LOD2Build;
+                    _lodDim = dim;
+                    _buildMeshCallback = GC;
+                    mcCallback(ref m, u);
+                };
                 if (!UseDualContour)
                 {
-                    MarchingCubes.MarchThreaded(map, dim, mesh, mcCallback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
+                    MarchingCubes.MarchThreaded(map, dim, mesh, callback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
                 }
                 else
                 {
-                    DualContour.MarchThreaded(map, dim, mesh, mcCallback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
+                    DualContour.MarchThreaded(map, dim, mesh, callback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
                 }
             }
             else
@@ -698,12 +710,12 @@ public class VoxelBlock : MonoBehaviour
         
         meshLODs[_lod2build] = mesh;
 
-        if (ActiveLOD >= 0 && ActiveLOD < meshLODs.Length)
+        if (ActiveLOD >= 0 && ActiveLOD < meshLODs.Length && meshLODs[ActiveLOD] != null)
         {
             myMF.mesh = meshLODs[ActiveLOD];
         }
         
-        if (myMC.enabled)
+        if (updateCollider && myMC.enabled)
         {
             if ((_lod2build == 0 && !RealTimeSculpting) || RealTimeSculpting)
             {

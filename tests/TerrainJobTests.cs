@@ -161,14 +161,16 @@ public class TerrainJobTests
         VoxelBlock block = Ground();
         RaycastHit ground = Aim();
         float[] before = Densities(block);
-        Vector3[] mesh = MeshOf(block.gameObject).vertices;
-        // The left button digs: the solid under the brush thins, the mesh is rebuilt, and the camera
-        // looks into a hole.
+        Mesh shown = MeshOf(block.gameObject);
+        Vector3[] mesh = shown.vertices;
+        // The left button digs: the solid under the brush thins, the mesh is rebuilt (in place, or
+        // the old one is freed), and the camera looks into a hole.
         Game.Press("mouse0", 5);
         float[] dug = Densities(block);
         float hole = Aim().point.y;
         Assert.True(hole < ground.point.y - 2);
         Assert.NotEqual(mesh, MeshOf(block.gameObject).vertices);
+        Assert.True(shown == null || shown == MeshOf(block.gameObject), "old mesh freed");
         // The right button builds: the hole fills up and the ground rises above where it was.
         Game.Press("mouse1", 10);
         float[] built = Densities(block);
