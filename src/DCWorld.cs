@@ -115,9 +115,10 @@ public class DCWorld : MonoBehaviour
 	private IEnumerator GenerateNewCell(int x, int y, int z)
 	{
         GameObject child = GameObject.CreatePrimitive(PrimitiveType.Plane);
-        // Set before parenting, so this is a world position, kept when the parent is assigned.
-        child.transform.localPosition = Matrix4x4.Scale(transform.localScale) * new Vector3(x, y, z) * cellSize;
-        child.transform.parent = transform;
+        // Parented keeping its local values, so the cell lies in the world's own space, as the
+        // player's cell does.
+        child.transform.localPosition = new Vector3(x, y, z) * cellSize;
+        child.transform.SetParent(transform, false);
         child.transform.localScale = Vector3.one;
         child.GetComponent<MeshFilter>().mesh.Clear();
         child.tag = "Sculptable";

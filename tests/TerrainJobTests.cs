@@ -241,6 +241,19 @@ public class TerrainJobTests
         // 32 units on, blocks are built around the player's new place.
         Game.Find("Player").transform.position = new Vector3(40, 6, 8);
         Until(() => at(new Vector3(40, -8, 0)) != null, "blocks around the new place", 600);
+
+        // A world moved and turned from the origin builds the ground under the player, each block at
+        // its cell in the world's own space.
+        Start("dcworld");
+        world = Game.Find("DCWorld").transform;
+        world.position = new Vector3(100, 0, 0);
+        world.rotation = Quaternion.Euler(0, 90, 0);
+        Until(() => Aim().collider != null, "ground under the player", 600);
+        foreach (Transform b in world)
+        {
+            Vector3 cell = b.localPosition / 8;
+            Assert.True(cell == new Vector3(Mathf.Round(cell.x), Mathf.Round(cell.y), Mathf.Round(cell.z)) && b.localRotation == Quaternion.identity, "block at " + cell);
+        }
     }
 
     [Fact]

@@ -21,6 +21,7 @@ namespace Drareria
         private bool DIRTY = true; //Is it dirty, and needs to do calculations.
         MeshFilter myMF; //It's mesh filter component.
         float ColliderUpdateTimer; //Internal collider update timer.
+        bool colliderPending; //A mesh was built while the timer held the collider back.
 
         public bool GenerateTangents; //Should it bother generating tangents.
         public bool UseDualContour;
@@ -140,6 +141,12 @@ namespace Drareria
                     // edited together don't rebuild colliders on the same frame. At 0.3 that is
                     // 0.3 to 0.6 s.
                     ColliderUpdateTimer = ColliderUpdateRate + Random.value * ColliderUpdateRate;
+                    colliderPending = false;
+                }
+                else if (updateCollider)
+                {
+                    // Update gives the collider this mesh once the timer runs out.
+                    colliderPending = true;
                 }
 
                 DIRTY = false;
@@ -150,6 +157,11 @@ namespace Drareria
         private void Update()
         {
             ColliderUpdateTimer -= Time.deltaTime;
+            if (colliderPending && ColliderUpdateTimer <= 0.0f)
+            {
+                DIRTY = true;
+                UpdateMesh(true);
+            }
         }
 
         /// <summary>
