@@ -15,7 +15,8 @@ public class MeshSmoother {
 			return;
 		}
 		
-    	Vector2[] uvs = mesh.uv;
+    	// A mesh without uvs smooths as if they were all zero, and keeps none.
+    	Vector2[] uvs = mesh.uv.Length == newVertices.Length ? mesh.uv : new Vector2[newVertices.Length];
 		bool smoothColors = (mesh.colors != null && smoothAllData && mesh.colors.Length == newVertices.Length);
 		Color[] colors = mesh.colors;
 		
@@ -122,9 +123,11 @@ public class MeshSmoother {
 		}
 		mesh.vertices = newVertArray;
 		// Positions are always written. Uvs and colours are written only when smoothAllData is
-		// set.
+		// set, and the mesh has them.
 		if(smoothAllData){
-			mesh.uv = newUvArray;
+			if(mesh.uv.Length == newUvArray.Length){
+				mesh.uv = newUvArray;
+			}
 			if(smoothColors){
 				mesh.colors= newColorArray;
 			}

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public abstract class SavableTerrain : MonoBehaviour {
     public abstract void Save();
@@ -6,11 +7,11 @@ public abstract class SavableTerrain : MonoBehaviour {
 	public static Vector3 GetVector3 ( string rString )
 	{
 		// Expects "(x,y,z)". The first and last characters are dropped, then the text is split on
-		// commas.
+		// commas, and each number read with a point for decimals, whatever the system's culture.
 		string[] temp = rString.Substring(1, rString.Length-2).Split(',');
-		float x = float.Parse(temp[0]);
-		float y = float.Parse(temp[1]);
-		float z = float.Parse(temp[2]);
+		float x = float.Parse(temp[0], CultureInfo.InvariantCulture);
+		float y = float.Parse(temp[1], CultureInfo.InvariantCulture);
+		float z = float.Parse(temp[2], CultureInfo.InvariantCulture);
 		Vector3 rValue = new Vector3(x, y, z); 
 		return rValue;
 	}

@@ -383,6 +383,11 @@ public class TerrainJobTests
         Assert.Contains(v, p => !locked(p));
         AssertNear(v.Select((p, i) => locked(p) ? p : mean[i]).ToArray(), smooth.vertices);
         AssertNear(v.Select((p, i) => locked(p) ? new Vector3(p.x, 0, p.z) : uv[i]).ToArray(), smooth.uv.Select(u => new Vector3(u.x, 0, u.y)).ToArray());
+        // A mesh without uvs smooths the same and gets none.
+        var bare = new Mesh { vertices = v, triangles = t };
+        MeshSmoother.Smooth(bare, 0.1f, false, true);
+        AssertNear(smooth.vertices, bare.vertices);
+        Assert.Empty(bare.uv);
     }
 
     // Each vertex's mean with the other corners of its triangles (and itself, when self).

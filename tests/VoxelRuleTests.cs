@@ -2,6 +2,7 @@
 // sculpting a block, the octree's touched blocks and the block names.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -386,5 +387,10 @@ public class VoxelRuleTests
         // DrareriaTerrain names a cell "(x, y, z)"; OctreeBlock names a block by its position.
         Assert.Equal(new Vector3(2, 0, -13), SavableTerrain.GetVector3("(2, 0, -13)"));
         Assert.Equal(new Vector3(-16, 8.5f, -0.25f), SavableTerrain.GetVector3("(-16,8.5,-0.25)"));
+        // Also where the system's culture writes decimals with a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(new Vector3(-16, 8.5f, -0.25f), SavableTerrain.GetVector3("(-16,8.5,-0.25)")); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }
