@@ -9,7 +9,7 @@ public class DynamicSculptingDC : MonoBehaviour
 
 	public Triplet size = new Triplet(20, 20, 20); //The size of our block, before generating gutters and such.
 
-	public float surfaceThreshold = 0.0f; //The shrink wrapping threshold for generating our mesh.
+	public float surfaceThreshold = 0.1f; //The shrink wrapping threshold for generating our mesh.
 
 	public float ColliderUpdateRate = 0.1f; //The rate at which our mesh collider gets updated.
 
@@ -66,7 +66,7 @@ public class DynamicSculptingDC : MonoBehaviour
 	{
 
 		myCubes.SetDensityMap(densityMap);
-		myCubes.March(0.1f);
+		myCubes.March(surfaceThreshold);
 
 		Mesh mesh = myMF.mesh;
 

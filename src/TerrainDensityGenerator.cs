@@ -61,7 +61,7 @@ public class TerrainDensityGenerator : MonoBehaviour {
 					myCubes.SetDensityMap(GetSubArray(densityMap, block_size + 8, i, j, k));
 					myCubes.GutterSize = 4;
 					
-					myCubes.March(0.0f);
+					myCubes.March(surfaceThreshold);
 					yield return StartCoroutine(myCubes.GenerateAmbientOcculsion(1024));
 					
 					Mesh mesh = new Mesh();
@@ -110,14 +110,13 @@ public class TerrainDensityGenerator : MonoBehaviour {
 		// ground that the noise octaves perturb. Example: size 64, y = 10 gives 22.
 		int halfSize = densityMap[0].Length/2;
 		
-		// With an empty array the error is logged, then the next line throws
-		// IndexOutOfRangeException.
+		// With an empty array the error is logged, and the ground stays flat.
 		if(noiseStrengths.Length < 1)
 		{
 			Debug.LogError("Can't generate terrain without Noise Strength & Frequency input!!");
 		}
 		
-		float[] frequencies = new float[noiseStrengths.Length];
+		float[] frequencies = new float[Mathf.Max(noiseStrengths.Length, 1)];
 		frequencies[0] = LowestOctaveFrequency;
 		for(int i = 1; i < frequencies.Length; i++)
 		{

@@ -33,7 +33,7 @@ public class VoxelLoadSave : MonoBehaviour
 
     void OnGUI()
     {
-        if (saveThread == null || saveThread.ThreadState != ThreadState.Running)
+        if (saveThread == null || !saveThread.IsAlive)
         {
             if (GUI.Button(new Rect(8, Screen.height - 80, 128, 32), "Save"))
             {

@@ -77,6 +77,8 @@ public class VoxelSerializer : ISerializable
         catch (Exception e)
         {
             Debug.LogWarning(e.StackTrace + ", " + e.Message);
+            // A part-read file is no load: without densities the caller gets nothing.
+            oneDMap = null;
         }
     }
 
