@@ -785,10 +785,14 @@ public class VoxelBlock : MonoBehaviour
 
                 if (ActiveLOD == -1)
                 {
-                    // The unload dropped the level: the mesh is built again at the new one.
-                    ReloadMe();
-                    ActiveLOD = newLOD;
-                    DIRTY = true;
+                    // An unloaded block comes back only within reach. The unload dropped its level,
+                    // so the mesh is built again at the new one.
+                    if (unloadDist <= unloadDistance)
+                    {
+                        ReloadMe();
+                        ActiveLOD = newLOD;
+                        DIRTY = true;
+                    }
                     return;
                 }
 
