@@ -798,6 +798,8 @@ public class VoxelBlock : MonoBehaviour
 
                 if (meshLODs[ActiveLOD] != null)
                 {
+                    // Set first, so a build that calls back at once shows the new level.
+                    ActiveLOD = newLOD;
                     if (meshLODs[newLOD] == null)
                     {
                         BuildMeshForLOD(newLOD, true);
@@ -806,7 +808,6 @@ public class VoxelBlock : MonoBehaviour
                     {
                         myMF.mesh = meshLODs[newLOD];
                     }
-                    ActiveLOD = newLOD;
                 }
             }
         }

@@ -303,6 +303,19 @@ public class VoxelRuleTests
     }
 
     [Fact]
+    public void ABlockShowsTheMeshOfItsLevel()
+    {
+        // Levels end at 90 and 270 units: 150 units from the camera, the block shows a coarser mesh.
+        DrareriaTerrain terrain = Terrain<Simple>();
+        terrain.EnableLOD = true;
+        VoxelBlock block = Block(terrain, 0, 0, 0);
+        int fine = block.GetComponent<MeshFilter>().sharedMesh.vertexCount;
+        Camera.main.transform.position = new Vector3(150, 10, 0);
+        for (int i = 0; i < 600 && block.GetComponent<MeshFilter>().sharedMesh.vertexCount == fine; i++) Game.Frames(1);
+        Assert.True(block.GetComponent<MeshFilter>().sharedMesh.vertexCount < fine);
+    }
+
+    [Fact]
     public void TripletAndTrilinearSampleAtTheEdges()
     {
         // Whole cells floor: a point just below zero lies in cell -1, and equal cells are one key.
