@@ -437,10 +437,21 @@ public class VoxelBlock : MonoBehaviour
                             EndGo(true, GC, noCollider);
                         }
                     }
+                    else if (GC != null)
+                    {
+                        // No file, no asset and no generating: the block stays without a mesh.
+                        GC(this, false);
+                    }
                 }
-                else
+                else if (myData != null)
                 {
                     EndGo(true, GC, noCollider);
+                }
+                else if (GC != null)
+                {
+                    // A cached mesh asset brings no voxels: nothing is built, and the block shows
+                    // that mesh.
+                    GC(this, true);
                 }
             }
             else
@@ -542,11 +553,16 @@ public class VoxelBlock : MonoBehaviour
         if (this != null && DIRTY && myData != null && myData.oneDMap != null)
         {
             // DIRTY is cleared first so LateUpdate does not start the same rebuild again. Every
-            // cached LOD is dropped because it was built from the old voxels.
+            // other cached LOD is freed because it was built from the old voxels; the active one
+            // is rebuilt in place.
             DIRTY = false;
             for (int i = 0; i < meshLODs.Length; i++)
             {
-                meshLODs[i] = null;
+                if (i != ActiveLOD)
+                {
+                    Destroy(meshLODs[i]);
+                    meshLODs[i] = null;
+                }
             }
 
             if (ActiveLOD < LODLevels || !EnableLOD)
@@ -564,7 +580,9 @@ public class VoxelBlock : MonoBehaviour
         }
         else if(GC != null)
         {
-            GC(this, false);
+            // Nothing to rebuild, as when LateUpdate built the mesh first: the caller learns
+            // whether the block has one.
+            GC(this, myData != null && myData.HasMesh);
         }
     }
 
@@ -599,21 +617,28 @@ public class VoxelBlock : MonoBehaviour
             }
 
             // The march callback only receives the mesh, so the level, grid size and caller
-            // callback are kept in fields. A second build started before the first callback runs
-            // overwrites them.
+            // callback are kept in fields. A threaded build sets them again just before its own
+            // callback, so a second build started meanwhile does not mix them up.
             _lod2build = LOD2Build;
             _lodDim = dim;
             _buildMeshCallback = GC;
 
             if (Application.isPlaying && UseMultiThread)
             {
+                MarchingCubes.MarchCallback callback = (ref Mesh m, bool u) =>
+                {
+                    _lod2build = LOD2Build;
+                    _lodDim = dim;
+                    _buildMeshCallback = GC;
+                    mcCallback(ref m, u);
+                };
                 if (!UseDualContour)
                 {
-                    MarchingCubes.MarchThreaded(map, dim, mesh, mcCallback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
+                    MarchingCubes.MarchThreaded(map, dim, mesh, callback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
                 }
                 else
                 {
-                    DualContour.MarchThreaded(map, dim, mesh, mcCallback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
+                    DualContour.MarchThreaded(map, dim, mesh, callback, GutterSize, AmbientOcc, 0, updateCollider, GenerateTangents);
                 }
             }
             else
@@ -685,12 +710,12 @@ public class VoxelBlock : MonoBehaviour
         
         meshLODs[_lod2build] = mesh;
 
-        if (ActiveLOD >= 0 && ActiveLOD < meshLODs.Length)
+        if (ActiveLOD >= 0 && ActiveLOD < meshLODs.Length && meshLODs[ActiveLOD] != null)
         {
             myMF.mesh = meshLODs[ActiveLOD];
         }
         
-        if (myMC.enabled)
+        if (updateCollider && myMC.enabled)
         {
             if ((_lod2build == 0 && !RealTimeSculpting) || RealTimeSculpting)
             {
@@ -760,11 +785,21 @@ public class VoxelBlock : MonoBehaviour
 
                 if (ActiveLOD == -1)
                 {
-                    ReloadMe();
+                    // An unloaded block comes back only within reach. The unload dropped its level,
+                    // so the mesh is built again at the new one.
+                    if (unloadDist <= unloadDistance)
+                    {
+                        ReloadMe();
+                        ActiveLOD = newLOD;
+                        DIRTY = true;
+                    }
+                    return;
                 }
 
                 if (meshLODs[ActiveLOD] != null)
                 {
+                    // Set first, so a build that calls back at once shows the new level.
+                    ActiveLOD = newLOD;
                     if (meshLODs[newLOD] == null)
                     {
                         BuildMeshForLOD(newLOD, true);
@@ -773,7 +808,6 @@ public class VoxelBlock : MonoBehaviour
                     {
                         myMF.mesh = meshLODs[newLOD];
                     }
-                    ActiveLOD = newLOD;
                 }
             }
         }
@@ -832,7 +866,8 @@ public class VoxelBlock : MonoBehaviour
                 Loom.RunAsync(() =>
                 {
                     // SAVE is forced on so the voxels are written even when nothing was edited.
-                    // The GameObject is destroyed only after the write finishes.
+                    // The GameObject is destroyed only after the write finishes; a failed write
+                    // (SAVE still set) keeps the block, which comes back at level 0 with its voxels.
                     SAVE = true;
                     Save();
                     if (this == null)
@@ -841,6 +876,13 @@ public class VoxelBlock : MonoBehaviour
                     }
                     Loom.QueueOnMainThread(() =>
                     {
+                        if (SAVE)
+                        {
+                            ReloadMe();
+                            ActiveLOD = 0;
+                            DIRTY = true;
+                            return;
+                        }
                         try
                         {
                             // Destroy cannot be used outside play mode, so edit mode uses

@@ -77,6 +77,8 @@ public class VoxelSerializer : ISerializable
         catch (Exception e)
         {
             Debug.LogWarning(e.StackTrace + ", " + e.Message);
+            // A part-read file is no load: without densities the caller gets nothing.
+            oneDMap = null;
         }
     }
 
@@ -172,10 +174,15 @@ public class VoxelSerializer : ISerializable
         catch (Exception e)
         {
             Debug.LogWarning(e.StackTrace + ", " + e.Message);
+            // The caller learns of the failed write, so it keeps the data.
+            throw;
         }
-        if (myOut != null)
+        finally
         {
-            myOut.Close();
+            if (myOut != null)
+            {
+                myOut.Close();
+            }
         }
     }
 

@@ -72,10 +72,16 @@ public class TerrainJobTests
         Assert.Same(terrain, block.transform.parent);
 
         // 200 units on, the old blocks are beyond the unload distance: they go, each saved to its file,
-        // and blocks are built around the player's new place.
+        // and blocks are built around the player's new place. A block whose file can't be written
+        // stays until it can be.
+        string file = Path.Combine(Application.persistentDataPath, "terrain(0 -4 0).vox");
+        Directory.CreateDirectory(file);
         player.position = new Vector3(200, -20, 2);
+        Until(() => !block.GetComponent<Renderer>().enabled, "far block unloading");
+        Until(() => block != null && block.GetComponent<Renderer>().enabled, "block kept");
+        Directory.Delete(file);
         Until(() => Game.Find("(0, -4, 0)") == null, "far block unloaded");
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "terrain(0 -4 0).vox")));
+        Assert.True(File.Exists(file));
         Until(() => Game.Find("(24, -4, -1)") != null, "blocks around the new place");
 
         // DrareriaDensity's shapes add to the same warped noise (Caves is the noise alone): ground at
@@ -172,14 +178,16 @@ public class TerrainJobTests
         VoxelBlock block = Ground();
         RaycastHit ground = Aim();
         float[] before = Densities(block);
-        Vector3[] mesh = MeshOf(block.gameObject).vertices;
-        // The left button digs: the solid under the brush thins, the mesh is rebuilt, and the camera
-        // looks into a hole.
+        Mesh shown = MeshOf(block.gameObject);
+        Vector3[] mesh = shown.vertices;
+        // The left button digs: the solid under the brush thins, the mesh is rebuilt (in place, or
+        // the old one is freed), and the camera looks into a hole.
         Game.Press("mouse0", 5);
         float[] dug = Densities(block);
         float hole = Aim().point.y;
         Assert.True(hole < ground.point.y - 2);
         Assert.NotEqual(mesh, MeshOf(block.gameObject).vertices);
+        Assert.True(shown == null || shown == MeshOf(block.gameObject), "old mesh freed");
         // The right button builds: the hole fills up and the ground rises above where it was.
         Game.Press("mouse1", 10);
         float[] built = Densities(block);
@@ -250,6 +258,19 @@ public class TerrainJobTests
         // 32 units on, blocks are built around the player's new place.
         Game.Find("Player").transform.position = new Vector3(40, 6, 8);
         Until(() => at(new Vector3(40, -8, 0)) != null, "blocks around the new place", 600);
+
+        // A world moved and turned from the origin builds the ground under the player, each block at
+        // its cell in the world's own space.
+        Start("dcworld");
+        world = Game.Find("DCWorld").transform;
+        world.position = new Vector3(100, 0, 0);
+        world.rotation = Quaternion.Euler(0, 90, 0);
+        Until(() => Aim().collider != null, "ground under the player", 600);
+        foreach (Transform b in world)
+        {
+            Vector3 cell = b.localPosition / 8;
+            Assert.True(cell == new Vector3(Mathf.Round(cell.x), Mathf.Round(cell.y), Mathf.Round(cell.z)) && b.localRotation == Quaternion.identity, "block at " + cell);
+        }
     }
 
     [Fact]
@@ -380,6 +401,11 @@ public class TerrainJobTests
         Assert.Contains(v, p => !locked(p));
         AssertNear(v.Select((p, i) => locked(p) ? p : mean[i]).ToArray(), smooth.vertices);
         AssertNear(v.Select((p, i) => locked(p) ? new Vector3(p.x, 0, p.z) : uv[i]).ToArray(), smooth.uv.Select(u => new Vector3(u.x, 0, u.y)).ToArray());
+        // A mesh without uvs smooths the same and gets none.
+        var bare = new Mesh { vertices = v, triangles = t };
+        MeshSmoother.Smooth(bare, 0.1f, false, true);
+        AssertNear(smooth.vertices, bare.vertices);
+        Assert.Empty(bare.uv);
     }
 
     // Each vertex's mean with the other corners of its triangles (and itself, when self).

@@ -2,6 +2,7 @@
 // sculpting a block, the octree's touched blocks and the block names.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -60,7 +61,8 @@ public class VoxelRuleTests
         return terrain;
     }
 
-    // A block built as DrareriaTerrain.GenerateNewCell builds one, run until its mesh is made.
+    // A block built as DrareriaTerrain.GenerateNewCell builds one, run until Go's callback reports
+    // its mesh.
     static VoxelBlock Block(DrareriaTerrain terrain, int x, int y, int z)
     {
         var child = (GameObject)Object.Instantiate(Resources.Load("block_prefab"));
@@ -71,14 +73,14 @@ public class VoxelRuleTests
         child.tag = "Sculptable";
         VoxelBlock block = child.GetComponent<VoxelBlock>();
         terrain.SetVoxelBlockParams(block);
-        bool done = false;
+        bool? meshed = null;
         terrain.StartCoroutine(block.Go(terrain.Materials, terrain.DensityProvider.GetDensityValueDelegate,
-            new Triplet(terrain.CellSize, terrain.CellSize, terrain.CellSize), terrain.GutterSize, Color.white, (b, mesh) => done = true));
-        for (int i = 0; i < 30 && !done; i++)
+            new Triplet(terrain.CellSize, terrain.CellSize, terrain.CellSize), terrain.GutterSize, Color.white, (b, mesh) => meshed = mesh));
+        for (int i = 0; i < 30 && meshed == null; i++)
         {
             Game.Frames(1);
         }
-        Assert.True(done, "block built");
+        Assert.True(meshed, "block built with a mesh");
         return block;
     }
 
@@ -301,6 +303,19 @@ public class VoxelRuleTests
     }
 
     [Fact]
+    public void ABlockShowsTheMeshOfItsLevel()
+    {
+        // Levels end at 90 and 270 units: 150 units from the camera, the block shows a coarser mesh.
+        DrareriaTerrain terrain = Terrain<Simple>();
+        terrain.EnableLOD = true;
+        VoxelBlock block = Block(terrain, 0, 0, 0);
+        int fine = block.GetComponent<MeshFilter>().sharedMesh.vertexCount;
+        Camera.main.transform.position = new Vector3(150, 10, 0);
+        for (int i = 0; i < 600 && block.GetComponent<MeshFilter>().sharedMesh.vertexCount == fine; i++) Game.Frames(1);
+        Assert.True(block.GetComponent<MeshFilter>().sharedMesh.vertexCount < fine);
+    }
+
+    [Fact]
     public void TripletAndTrilinearSampleAtTheEdges()
     {
         // Whole cells floor: a point just below zero lies in cell -1, and equal cells are one key.
@@ -385,5 +400,10 @@ public class VoxelRuleTests
         // DrareriaTerrain names a cell "(x, y, z)"; OctreeBlock names a block by its position.
         Assert.Equal(new Vector3(2, 0, -13), SavableTerrain.GetVector3("(2, 0, -13)"));
         Assert.Equal(new Vector3(-16, 8.5f, -0.25f), SavableTerrain.GetVector3("(-16,8.5,-0.25)"));
+        // Also where the system's culture writes decimals with a comma.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Assert.Equal(new Vector3(-16, 8.5f, -0.25f), SavableTerrain.GetVector3("(-16,8.5,-0.25)")); }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 }
