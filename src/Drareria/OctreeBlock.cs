@@ -2,6 +2,7 @@ using UnityEngine;
 
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 using Drareria;
 
@@ -453,9 +454,10 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 		// If we call sharedMesh = null, Unity sets it to a new MeshCollider 
 		// and we won't get __any chance__ to set it back to what it was before
 		((MeshCollider)block.GetComponent<Collider>()).sharedMesh = null;
-		// Format must stay parseable by SavableTerrain.GetVector3.
-		block.name = "(" + block.transform.position.x + "," + block.transform.position.y + "," +
-			block.transform.position.z + ")";
+		// Format must stay parseable by SavableTerrain.GetVector3: a point for decimals, whatever
+		// the system's culture.
+		block.name = "(" + block.transform.position.x.ToString(CultureInfo.InvariantCulture) + "," + block.transform.position.y.ToString(CultureInfo.InvariantCulture) + "," +
+			block.transform.position.z.ToString(CultureInfo.InvariantCulture) + ")";
 		
 		block.tag = "Sculptable";
 		block.layer = 8;
