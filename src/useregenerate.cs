@@ -28,8 +28,8 @@ public class useregenerate : MonoBehaviour
 	public GameObject[] group_commandships;
 	public GameObject[] group_planetoidinfrastructure;
 	public GameObject theTerranovus;
-	private int theInteger;
-	private float theFloat;
+	private int theDustChoice;
+	private float theScale;
 	
 	[Tooltip("True if this item can only be used once.")]
 	public bool removeOnUse = true;				//True if this item can only be used once.
@@ -86,8 +86,8 @@ public class useregenerate : MonoBehaviour
 		
 		// The integer Random.Range excludes its maximum, so this picks -1 to 2. That gives four
 		// equally likely outcomes: no dust, or exactly one of three dust objects.
-		theInteger = Random.Range(-1, 3);
-		switch (theInteger)
+		theDustChoice = Random.Range(-1, 3);
+		switch (theDustChoice)
 		{
 			case -1:
 			// Needs group_infinitedust to hold at least three elements, whichever case is picked.
@@ -114,10 +114,10 @@ public class useregenerate : MonoBehaviour
 		
 		for (int i = 0; i < group_flares.Length; i++)
 		{
-			theFloat = Random.Range(10.0f, 50.0f);
+			theScale = Random.Range(10.0f, 50.0f);
 			// theCosmosSize/2 is integer division. With 10000, each axis lands in -5000 to 5000.
 			group_flares[i].transform.position = new Vector3(Random.value * theCosmosSize - theCosmosSize/2, Random.value * theCosmosSize - theCosmosSize/2, Random.value * theCosmosSize - theCosmosSize/2);
-			group_flares[i].transform.localScale = new Vector3(theFloat, theFloat, theFloat);
+			group_flares[i].transform.localScale = new Vector3(theScale, theScale, theScale);
 			// Each moved object must have a spaceCollision component. Its flag is cleared so the
 			// object starts out not collided at its new spot.
 			group_flares[i].GetComponent<spaceCollision>().hasCollided = false;
@@ -125,22 +125,22 @@ public class useregenerate : MonoBehaviour
 		
 		for (int i = 0; i < group_stars.Length; i++)
 		{
-			theFloat = Random.Range(10.0f, 50.0f);
+			theScale = Random.Range(10.0f, 50.0f);
 			// Stars use a fixed 6000-unit cube, -3000 to 3000 on each axis, whatever theCosmosSize
 			// is.
 			group_stars[i].transform.position = new Vector3(Random.value * 6000.0f - 3000.0f, Random.value * 6000.0f - 3000.0f, Random.value * 6000.0f - 3000.0f);
-			group_stars[i].transform.localScale = new Vector3(theFloat, theFloat, theFloat);
+			group_stars[i].transform.localScale = new Vector3(theScale, theScale, theScale);
 			group_stars[i].GetComponent<spaceCollision>().hasCollided = false;
 		}
 		
 		for (int i = 0; i < group_nebula.Length; i++)
 		{
-			theFloat = Random.Range(10.0f, 100.0f);
+			theScale = Random.Range(10.0f, 100.0f);
 			// Reading .material gives each nebula its own material instance, so every tint is
 			// independent.
 			group_nebula[i].GetComponent<Renderer>().material.SetColor("_Color_Tint", new Color(Random.value, Random.value, Random.value, 1.0f));
 			group_nebula[i].transform.position = new Vector3(Random.value * theCosmosSize - theCosmosSize/2, Random.value * theCosmosSize - theCosmosSize/2, Random.value * theCosmosSize - theCosmosSize/2);
-			group_nebula[i].transform.localScale = new Vector3(theFloat, theFloat, theFloat);
+			group_nebula[i].transform.localScale = new Vector3(theScale, theScale, theScale);
 			group_nebula[i].GetComponent<spaceCollision>().hasCollided = false;
 		}
 		
