@@ -4,8 +4,8 @@ using System;
 public class captureimage : MonoBehaviour {
 
 	
+	string thefileprefix;
 	string thefilename;
-	string thefilename2;
 	private int theIndex = 1;
 	private bool vidcap = false;
 	public GameObject theSoundEffect;
@@ -17,7 +17,7 @@ public class captureimage : MonoBehaviour {
 		
 		// The prefix is built once, so every capture in a session shares it and differs only by
 		// index.
-		thefilename = "SEE Capture " + DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + " ";
+		thefileprefix = "SEE Capture " + DateTime.Now.Year + "-" + DateTime.Now.Month + "-" + DateTime.Now.Day + " " + DateTime.Now.Hour + DateTime.Now.Minute + DateTime.Now.Second + " ";
 		
 		
 	}
@@ -27,8 +27,8 @@ public class captureimage : MonoBehaviour {
 		
 		// Saves one shot and plays the sound once.
 		if(Input.GetKeyDown("-")){
-			thefilename2 = thefilename + theIndex + ".png";
-			Application.CaptureScreenshot(thefilename2);
+			thefilename = thefileprefix + theIndex + ".png";
+			Application.CaptureScreenshot(thefilename);
 			theSoundEffect.GetComponent<AudioSource>().loop = false;
 			theSoundEffect.GetComponent<AudioSource>().Play();
 			theIndex = theIndex + 1;
@@ -51,8 +51,8 @@ public class captureimage : MonoBehaviour {
 		
 		// Saves one file per frame while active, so the index climbs at the frame rate.
 		if(vidcap){
-			thefilename2 = thefilename + theIndex + ".png";
-			Application.CaptureScreenshot(thefilename2);
+			thefilename = thefileprefix + theIndex + ".png";
+			Application.CaptureScreenshot(thefilename);
 			theIndex = theIndex + 1;
 			
 		}
