@@ -15,7 +15,7 @@ public class landingStrut : MonoBehaviour
 
     //Rotations
     private Quaternion positionHover;
-    private Quaternion positionOne;
+    private Quaternion positionDown;
 
     //Will interpolate to
     private Quaternion newRotation = Quaternion.AngleAxis(0, Vector3.zero);
@@ -33,7 +33,7 @@ public class landingStrut : MonoBehaviour
     void Awake()
     {
         positionHover = Quaternion.AngleAxis(90, Vector3.right);
-        positionOne = Quaternion.AngleAxis(359, Vector3.right);
+        positionDown = Quaternion.AngleAxis(359, Vector3.right);
 
         strutOne.transform.localRotation = positionHover;
         strutTwo.transform.localRotation = positionHover;
@@ -77,7 +77,7 @@ public class landingStrut : MonoBehaviour
             //Gear down
             else if(strutPos == 1 && toggleKey)
             {
-              newRotation = positionOne;
+              newRotation = positionDown;
 
               strutPos = 0;
 
