@@ -114,13 +114,13 @@ public class engineForce : MonoBehaviour
     void FixedUpdate()
     {
         //Get the forward speed
-		float magnitude = transform.InverseTransformDirection(mainRigidbody.velocity).z;
+		float forwardSpeed = transform.InverseTransformDirection(mainRigidbody.velocity).z;
 
         //Apply constant engine force
         //Zero in local X, local Y and Z dependant on engine angle
         engineConstantForce.relativeForce = new Vector3(0, upForce * 0.7f, forwardForce * 1.2f);
 
-		if(magnitude > 10)
+		if(forwardSpeed > 10)
 		{
 		if(liftAngle > 270)
 			{
@@ -133,17 +133,17 @@ public class engineForce : MonoBehaviour
 		// to 105. Angles between 105 and 270 get none.
 		if (liftAngle <= 15)               //Ramp rocket lift force
 			{
-			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(magnitude, 0, 33));
+			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(forwardSpeed, 0, 33));
 			}
 
 		if (liftAngle <= 40 && liftAngle > 15)               //Ramp rocket lift force
 			{
-			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(magnitude, 0, 22));
+			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(forwardSpeed, 0, 22));
 			}
 
 		if (liftAngle <= 105 && liftAngle > 40)               //Ramp rocket lift force
 			{
-			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(magnitude, 0, 0.1f));
+			mainRigidbody.AddForce(Vector3.up * Mathf.Clamp(forwardSpeed, 0, 0.1f));
 			}
 		}
     }
@@ -151,8 +151,7 @@ public class engineForce : MonoBehaviour
     //Speed getter for other scripts
     public float throttlePosition()
     {
-        float position = throttleLevel;
-        return position;
+        return throttleLevel;
     }
 
     //Engine angle getter for other scripts
