@@ -17,10 +17,10 @@ public class targetingSystem : MonoBehaviour
     public Camera cockpitCamera;
 
     //Waypoints
-    public List<GameObject> waypoints;
     /// <summary>
     /// Public, but Awake replaces whatever list is set here with the waypoints found by tag.
     /// </summary>
+    public List<GameObject> waypoints;
     public GameObject selectedWaypoint = null;
     public int index;
 
@@ -113,7 +113,7 @@ public class targetingSystem : MonoBehaviour
 	
 
         //Drop destroyed targets
-        enemyTargets.RemoveAll(delegate(GameObject GameObject) { return GameObject == null; });
+        enemyTargets.RemoveAll(delegate(GameObject enemy) { return enemy == null; });
 
         //Select next nearest enemy target
         selectTarget();
@@ -698,15 +698,13 @@ public class targetingSystem : MonoBehaviour
     {
         // Can return a destroyed object, which compares equal to null, so callers should test it
         // as a bool.
-        GameObject waypoint = selectedWaypoint;
-        return waypoint;
+        return selectedWaypoint;
     }
 
     //Local target getter for other scripts
     public GameObject getSelectedTarget()
     {
-        GameObject target = selectedEnemyTarget;
-        return target;
+        return selectedEnemyTarget;
     }
 
 }
