@@ -75,7 +75,7 @@ public class homingMissile : MonoBehaviour
 		{
 			// Disabling this script stops both steering and the forced velocity.
 			gameObject.GetComponent<homingMissile>().enabled = false;
-			GameObject missileExplosionDamage = (GameObject)Instantiate (missileExplosionPrefab, transform.position, Quaternion.identity);
+			Instantiate (missileExplosionPrefab, transform.position, Quaternion.identity);
 			
 			Vector3 explosionPosition = transform.position;
 			Collider[] colliders = Physics.OverlapSphere (explosionPosition, expRadius);
