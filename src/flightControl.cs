@@ -20,10 +20,6 @@ public class flightControl : MonoBehaviour
     public float yawSens = 1.0f;
     public float rollSens = 1.0f;
 
-    public flightControl()
-    {
-    }
-
     // Use this for initialization
     void Start ()
     {
