@@ -824,10 +824,10 @@ public class VoxelBlock : MonoBehaviour
 
     public void UnloadMe()
     {
-        string fileName = FileName;
-        fileName = null;
-        VoxelSerializer sz = VoxelSerializer.Instance;
-        sz = null;
+        // Read here on the main thread, so that the save on a worker thread below finds the file
+        // name and the serializer's folder ready.
+        _ = FileName;
+        _ = VoxelSerializer.Instance;
 
         // Unloading runs at low priority. `this == null` uses Unity's equality, which is true once
         // the object has been destroyed.
@@ -840,10 +840,10 @@ public class VoxelBlock : MonoBehaviour
 
             if (transform.parent != null)
             {
-                VoxelBlockMessagesData casted = ExecuteEvents.ValidateEventData<VoxelBlockMessagesData>(new VoxelBlockMessagesData(EventSystem.current, name));
+                VoxelBlockMessagesData message = ExecuteEvents.ValidateEventData<VoxelBlockMessagesData>(new VoxelBlockMessagesData(EventSystem.current, name));
 
-                ExecuteEvents.Execute<VoxelBlockMessages>(transform.parent.          gameObject, casted, (x, y) => x.NotifyChildDeath(casted));
-                ExecuteEvents.Execute<VoxelBlockMessages>(          gameObject, casted, (x, y) => x.NotifyChildDeath(casted));
+                ExecuteEvents.Execute<VoxelBlockMessages>(transform.parent.gameObject, message, (x, y) => x.NotifyChildDeath(message));
+                ExecuteEvents.Execute<VoxelBlockMessages>(gameObject, message, (x, y) => x.NotifyChildDeath(message));
             }
 
             ActiveLOD = -1;
@@ -963,9 +963,9 @@ public class VoxelBlock : MonoBehaviour
 
         // The test box is enlarged so it includes the gutter: 18 samples with GutterSize 1 gives a
         // factor of 1.125.
-        float massiveScale = (myData.dimensions.x / (myData.dimensions.x - GutterSize * 2));
+        float scaleWithGutter = (myData.dimensions.x / (myData.dimensions.x - GutterSize * 2));
         
-        Vector3 halfRefinedScale = Vector3.one * massiveScale * .5f;
+        Vector3 halfRefinedScale = Vector3.one * scaleWithGutter * .5f;
 
         halfRefinedScale.Scale(transform.lossyScale);
 
@@ -1014,7 +1014,7 @@ public class VoxelBlock : MonoBehaviour
         int maxy = Mathf.CeilToInt(Mathf.Min(myData.dimensions.y, sculptCenterCoords.y + radius));
         int maxz = Mathf.CeilToInt(Mathf.Min(myData.dimensions.z, sculptCenterCoords.z + radius));
 
-        float srdMRadius = 1.0f / refinedScale.sqrMagnitude;
+        float invSqrRadius = 1.0f / refinedScale.sqrMagnitude;
 
         // square shape - up vector and right vector
         Camera cam = Camera.main;
@@ -1059,9 +1059,9 @@ public class VoxelBlock : MonoBehaviour
                                 t = myValue;
                                 cubeDist = 0;
                                 // A cosine falloff goes from 1 at the centre to 0 at the radius,
-                                // and srdMRadius turns the squared distance into a 0 to 1
+                                // and invSqrRadius turns the squared distance into a 0 to 1
                                 // fraction.
-                                cubeDist = (Mathf.Cos(Mathf.Clamp01((diff).sqrMagnitude * srdMRadius) *Mathf.PI)) * 0.5f + 0.5f;
+                                cubeDist = (Mathf.Cos(Mathf.Clamp01((diff).sqrMagnitude * invSqrRadius) *Mathf.PI)) * 0.5f + 0.5f;
                                 if (cubeDist > 0)
                                 {
                                     // A positive power pulls values toward -1 and a negative power
@@ -1152,7 +1152,7 @@ public class VoxelBlock : MonoBehaviour
             cubeDist *= (sp.power > 0 ? 1 : -1);
             if (pass || Mathf.Abs(d) > Mathf.Abs(cubeDist))
             {
-                d = Mathf.Lerp(d, -cubeDist * 1f, Mathf.Abs(sp.power));
+                d = Mathf.Lerp(d, -cubeDist, Mathf.Abs(sp.power));
             }
         }
         else if (overhang && (d * sp.power) >= 0)
@@ -1197,7 +1197,7 @@ public class VoxelBlock : MonoBehaviour
             if (-cubeDist < Mathf.Abs(d))
             {
                 cubeDist *= (sp.power < 0 ? 1 : -1);
-                d = Mathf.Lerp(d, cubeDist * 1f, Mathf.Abs(sp.power));
+                d = Mathf.Lerp(d, cubeDist, Mathf.Abs(sp.power));
             }
         }
         else
