@@ -134,83 +134,80 @@ public class DynamicSculptingDC : MonoBehaviour
 	void Sculpt(SculptParameters sp)
 	{
 		Vector3 localPoint = transform.InverseTransformPoint(sp.point);
-		float radiusM1 = sp.radius * 0.5f;
+		float halfRadius = sp.radius * 0.5f;
 		// Unlike DCBlock, samples within 3 of each face are never edited. Local x 10 with radius 6
 		// gives 3 to 17.
-		int xs = (int)Mathf.Max(3.0f, localPoint.x - radiusM1 - 4);
-		int ys = (int)Mathf.Max(3.0f, localPoint.y - radiusM1 - 4);
-		int zs = (int)Mathf.Max(3.0f, localPoint.z - radiusM1 - 4);
-		int Xl = (int)(Mathf.Min(densityMap.Length - 3, localPoint.x + radiusM1 + 4));
-		int Yl = (int)(Mathf.Min(densityMap[0].Length - 3, localPoint.y + radiusM1 + 4));
-		int Zl = (int)(Mathf.Min(densityMap[0][0].Length - 3, localPoint.z + radiusM1 + 4));
+		int minx = (int)Mathf.Max(3.0f, localPoint.x - halfRadius - 4);
+		int miny = (int)Mathf.Max(3.0f, localPoint.y - halfRadius - 4);
+		int minz = (int)Mathf.Max(3.0f, localPoint.z - halfRadius - 4);
+		int maxx = (int)(Mathf.Min(densityMap.Length - 3, localPoint.x + halfRadius + 4));
+		int maxy = (int)(Mathf.Min(densityMap[0].Length - 3, localPoint.y + halfRadius + 4));
+		int maxz = (int)(Mathf.Min(densityMap[0][0].Length - 3, localPoint.z + halfRadius + 4));
 
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		Vector3 right = Camera.main.transform.right;
 		Vector3 up = Camera.main.transform.up;
 
-		float radius = sp.radius * 0.5f;
-
-
-		for (int x = xs; x < Xl; x++)
+		for (int x = minx; x < maxx; x++)
 		{
-			for (int y = ys; y < Yl; y++)
+			for (int y = miny; y < maxy; y++)
 			{
-				for (int z = zs; z < Zl; z++)
+				for (int z = minz; z < maxz; z++)
 				{
 					float density = 0f;
-					float density2 = densityMap[x][y][z];
+					float sampleDensity = densityMap[x][y][z];
 					Vector3 p = new Vector3(x, y, z);
 
 					switch (sp.shape)
 					{
 						case SculptBrushShapes.Cube:
-							Vector3 rPoint = ray.origin + ray.direction * Vector3.Dot(ray.direction, transform.TransformPoint(p) - ray.origin);
-							Vector3 Cp = Vector3.Cross(ray.direction, (transform.TransformPoint(p) - ray.origin));
-							float cdot1 = Vector3.Dot(right, Cp);
-							Vector3 rr = right * cdot1;
+							Vector3 linePos = ray.origin + ray.direction * Vector3.Dot(ray.direction, transform.TransformPoint(p) - ray.origin);
+							Vector3 worldProject = Vector3.Cross(ray.direction, (transform.TransformPoint(p) - ray.origin));
+							float worldProjX = Vector3.Dot(right, worldProject);
+							Vector3 projPointX = right * worldProjX;
 
-							float md = radius - rr.magnitude;
+							float xDist = halfRadius - projPointX.magnitude;
 
-							float cdot2 = Vector3.Dot(up, Cp);
-							Vector3 ru = up * cdot2;
+							float worldProjY = Vector3.Dot(up, worldProject);
+							Vector3 projPointY = up * worldProjY;
 
-							float du = radius - ru.magnitude;
+							float yDist = halfRadius - projPointY.magnitude;
 
 							// The depth along the ray is a fixed 1 unit from sp.point, whatever
 							// the radius.
-							float perp = 1 - (sp.point - rPoint).magnitude;
-							if (md > 0 && du > 0 && perp > 0)
+							float zDist = 1 - (sp.point - linePos).magnitude;
+							if (xDist > 0 && yDist > 0 && zDist > 0)
 							{
 								// The smaller side margin scaled by the radius, signed by power.
-								density = Mathf.Min(md, du) * radius;
+								density = Mathf.Min(xDist, yDist) * halfRadius;
 								density *= sp.power > 0 ? 1 : -1;
-								density2 = Mathf.Lerp(density2, -density, Mathf.Abs(sp.power));
+								sampleDensity = Mathf.Lerp(sampleDensity, -density, Mathf.Abs(sp.power));
 							}
-							else if (Mathf.Abs(perp) < 2 && density2 * sp.power > 0)
+							else if (Mathf.Abs(zDist) < 2 && sampleDensity * sp.power > 0)
 							{
 								// Only an edge band within 1 unit of a side is adjusted.
-								if ((Mathf.Abs(md) <= 1 && du >= -1 || Mathf.Abs(du) <= 1 && md >= -1))
+								if ((Mathf.Abs(xDist) <= 1 && yDist >= -1 || Mathf.Abs(yDist) <= 1 && xDist >= -1))
 								{
-									density = Mathf.Min(Mathf.Abs(md), Mathf.Abs(du)) * (sp.power < 0 ? -1 : 1);
-									density2 = Mathf.Lerp(density2, density, Mathf.Abs(sp.power));
+									density = Mathf.Min(Mathf.Abs(xDist), Mathf.Abs(yDist)) * (sp.power < 0 ? -1 : 1);
+									sampleDensity = Mathf.Lerp(sampleDensity, density, Mathf.Abs(sp.power));
 								}
 							}
 							else
 								density = 0;
 							break;
 						case SculptBrushShapes.Sphere:
-							Vector3 pq = p - localPoint;
-							if (pq.magnitude < radiusM1 * 3)
+							Vector3 diff = p - localPoint;
+							if (diff.magnitude < halfRadius * 3)
 							{
-								density = Mathf.Sin(Mathf.PI * 0.5f * pq.magnitude / radiusM1) * radiusM1;
+								density = Mathf.Sin(Mathf.PI * 0.5f * diff.magnitude / halfRadius) * halfRadius;
 								density *= 0.5f;
 								if (density >= 0)
 								{
-									density2 = Mathf.Lerp(density2, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
+									sampleDensity = Mathf.Lerp(sampleDensity, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
 								}
-								else if (density < 0 && density2 * sp.power >= 0 && Mathf.Abs(density) < Mathf.Abs(density2))
+								else if (density < 0 && sampleDensity * sp.power >= 0 && Mathf.Abs(density) < Mathf.Abs(sampleDensity))
 								{
-									density2 = Mathf.Lerp(density2, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
+									sampleDensity = Mathf.Lerp(sampleDensity, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
 									density = Mathf.Abs(density);
 								}
 							}
@@ -222,9 +219,9 @@ public class DynamicSculptingDC : MonoBehaviour
 					}
 
 					// The same floor as DCBlock: between -0.00001 and -1 by smoothness.
-					density2 = Mathf.Clamp(density2, Mathf.Lerp(-0.00001f, -1f, sp.smoothness), 1f);
+					sampleDensity = Mathf.Clamp(sampleDensity, Mathf.Lerp(-0.00001f, -1f, sp.smoothness), 1f);
 
-					densityMap[x][y][z] = density2;
+					densityMap[x][y][z] = sampleDensity;
 					colors[x][y][z] = Color.Lerp(colors[x][y][z], sp.texturePaint, Mathf.Abs(density) * 5f);
 				}
 			}
@@ -244,14 +241,14 @@ public class DynamicSculptingDC : MonoBehaviour
 
 		for (int i = 0; i < mCol.Length; i++)
 		{
-			Vector3 mc = mPoints[i];
-			if (float.IsNaN(mc.x))
+			Vector3 vertex = mPoints[i];
+			if (float.IsNaN(vertex.x))
 				mCol[i] = Color.black;
 			else
 			{
-				int cx = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(mc.x)));
-				int cy = (int)Mathf.Min(colors[0].Length - 1, Mathf.Max(0f, Mathf.Round(mc.y)));
-				int cz = (int)Mathf.Min(colors[0][0].Length - 1, Mathf.Max(0f, Mathf.Round(mc.z)));
+				int cx = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(vertex.x)));
+				int cy = (int)Mathf.Min(colors[0].Length - 1, Mathf.Max(0f, Mathf.Round(vertex.y)));
+				int cz = (int)Mathf.Min(colors[0][0].Length - 1, Mathf.Max(0f, Mathf.Round(vertex.z)));
 				mCol[i] = colors[cx][cy][cz];
 				// Alpha is always 1 here, unlike DCBlock, which keeps the mesh's own.
 				mCol[i].a = 1f;

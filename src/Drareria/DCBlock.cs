@@ -99,10 +99,10 @@ namespace Drareria
                         // Sampled at world position, so overlapping blocks get equal values where
                         // their samples coincide. World (0,0,0) gives -0+sin0+cos0 = 1. Values are
                         // positive below the surface y ≈ sin(x/4)+cos(z/4).
-                        Vector3 ls = transform.TransformPoint(new Vector3(i, ii, iii));
+                        Vector3 worldPoint = transform.TransformPoint(new Vector3(i, ii, iii));
                         // Flat x-major layout, x*size*size + y*size + z. This is the same order
                         // DoSculpt indexes with.
-                        densityMap[(i * size * size) + (ii * size) + iii] = Mathf.Clamp(-ls.y + Mathf.Sin(ls.x * 0.25f) + Mathf.Cos(ls.z * 0.25f), -2f, 2f);
+                        densityMap[(i * size * size) + (ii * size) + iii] = Mathf.Clamp(-worldPoint.y + Mathf.Sin(worldPoint.x * 0.25f) + Mathf.Cos(worldPoint.z * 0.25f), -2f, 2f);
                         colors[i][ii][iii] = new Color(1f, 1f, 1f, 1f);
                         normalMap[i][ii][iii] = Vector3.up;
                     }
@@ -116,14 +116,14 @@ namespace Drareria
             // nothing.
             if (DIRTY)
             {
-                Mesh mf = myMF.mesh;
+                Mesh mesh = myMF.mesh;
 
-                bool colliderUpdateable = DualContour.March(densityMap, dimensions, ref mf, 3, true, 0f, false);
+                bool colliderUpdateable = DualContour.March(densityMap, dimensions, ref mesh, 3, true, 0f, false);
                 SetColorsForMesh();
 
-                if (GenerateTangents) TangentSolver.Solve(mf);
+                if (GenerateTangents) TangentSolver.Solve(mesh);
 
-                GetComponent<MeshFilter>().mesh = mf;
+                GetComponent<MeshFilter>().mesh = mesh;
 
                 if (updateCollider && ColliderUpdateTimer <= 0.0f)
                 {
@@ -134,7 +134,7 @@ namespace Drareria
 
                     if (colliderUpdateable)
                     {
-                        GetComponent<MeshCollider>().sharedMesh = mf;
+                        GetComponent<MeshCollider>().sharedMesh = mesh;
                     }
 
                     // The random jitter gives a wait between one and two times the rate, so blocks
@@ -175,7 +175,7 @@ namespace Drareria
             {
                 // SendMessage reaches private methods. Each neighbour's DoSculpt also calls its
                 // own UpdateMesh.
-                neighbors[ii]. SendMessage("DoSculpt", sp);
+                neighbors[ii].SendMessage("DoSculpt", sp);
                 neighbors[ii].SendMessage("UpdateMesh", true);
             }
 			UpdateMesh(true);
@@ -188,114 +188,113 @@ namespace Drareria
                 return;
 
 
-            float radiusM1 = sp.radius * 0.5f;
+            float halfRadius = sp.radius * 0.5f;
             Vector3 localPoint = transform.InverseTransformPoint(sp.point);
             // Clipped box of samples around the brush, with an extra 4 samples beyond half the
             // size. Local x 10 with radius 6 gives 3 to 17, upper end exclusive.
-            int xs = Mathf.FloorToInt(Mathf.Max(0, localPoint.x - radiusM1 - 4));
-            int ys = Mathf.FloorToInt(Mathf.Max(0, localPoint.y - radiusM1 - 4));
-            int zs = Mathf.FloorToInt(Mathf.Max(0, localPoint.z - radiusM1 - 4));
-            int Xl = Mathf.CeilToInt(Mathf.Min(dimensions.x, localPoint.x + radiusM1 + 4));
-            int Yl = Mathf.CeilToInt(Mathf.Min(dimensions.y, localPoint.y + radiusM1 + 4));
-            int Zl = Mathf.CeilToInt(Mathf.Min(dimensions.z, localPoint.z + radiusM1 + 4));
+            int minx = Mathf.FloorToInt(Mathf.Max(0, localPoint.x - halfRadius - 4));
+            int miny = Mathf.FloorToInt(Mathf.Max(0, localPoint.y - halfRadius - 4));
+            int minz = Mathf.FloorToInt(Mathf.Max(0, localPoint.z - halfRadius - 4));
+            int maxx = Mathf.CeilToInt(Mathf.Min(dimensions.x, localPoint.x + halfRadius + 4));
+            int maxy = Mathf.CeilToInt(Mathf.Min(dimensions.y, localPoint.y + halfRadius + 4));
+            int maxz = Mathf.CeilToInt(Mathf.Min(dimensions.z, localPoint.z + halfRadius + 4));
 
             Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
             Vector3 right = Camera.main.transform.right;
             Vector3 up = Camera.main.transform.up;
 
-            float ad = 0f;
-            float radius = radiusM1;
-            for (int x = xs; x < Xl; x++)
+            float totalWeight = 0f;
+            for (int x = minx; x < maxx; x++)
             {
-                for (int y = ys; y < Yl; y++)
+                for (int y = miny; y < maxy; y++)
                 {
-                    for (int z = zs; z < Zl; z++)
+                    for (int z = minz; z < maxz; z++)
                     {
                         int index = x * dimensions.y * dimensions.z + y * dimensions.z + z;
                         float density = 0f;
-                        float density2 = densityMap[index];
+                        float sampleDensity = densityMap[index];
                         Vector3 point = new Vector3(x, y, z);
 
                         switch (sp.shape)
                         {				
                             case SculptBrushShapes.Cube:
-                                Vector3 rPoint = ray.origin + ray.direction * Vector3.Dot(ray.direction, transform.TransformPoint(point) - ray.origin);
+                                Vector3 linePos = ray.origin + ray.direction * Vector3.Dot(ray.direction, transform.TransformPoint(point) - ray.origin);
                                 // The cross product's parts along the camera's right and up axes
-                                // give the sample's sideways offset from the mouse ray. md and du
-                                // are how far that lies inside half the brush size, and perp2 is
-                                // the same along the ray from sp.point. Negative means outside.
-                                Vector3 Cp = Vector3.Cross(ray.direction, (transform.TransformPoint(point) - ray.origin));
-                                float cdot1 = Vector3.Dot(right, Cp);
-                                Vector3 rr = right * cdot1;
+                                // give the sample's sideways offset from the mouse ray. xDist and
+                                // yDist are how far that lies inside half the brush size, and zDist
+                                // is the same along the ray from sp.point. Negative means outside.
+                                Vector3 worldProject = Vector3.Cross(ray.direction, (transform.TransformPoint(point) - ray.origin));
+                                float worldProjX = Vector3.Dot(right, worldProject);
+                                Vector3 projPointX = right * worldProjX;
 
-                                float md = radius - rr.magnitude;
+                                float xDist = halfRadius - projPointX.magnitude;
 
-                                float cdot2 = Vector3.Dot(up, Cp);
-                                Vector3 ru = up * cdot2;
+                                float worldProjY = Vector3.Dot(up, worldProject);
+                                Vector3 projPointY = up * worldProjY;
 
-                                float du = radius - ru.magnitude;
+                                float yDist = halfRadius - projPointY.magnitude;
 
-                                Vector3 perp = sp.point - rPoint;
-                                float perp2 = radius - perp.magnitude;
-                                bool inside = md >= 0 && du >= 0 && perp2 >= 0;
+                                Vector3 mousePoint = sp.point - linePos;
+                                float zDist = halfRadius - mousePoint.magnitude;
+                                bool inside = xDist >= 0 && yDist >= 0 && zDist >= 0;
 
-                                bool nearby = md >= -2 && du >= -2 && perp2 >= -2;
+                                bool nearby = xDist >= -2 && yDist >= -2 && zDist >= -2;
                                 if (inside)
                                 {
                                     // The distance to the nearest face, signed by power. Positive
                                     // power pulls samples toward negative values, negative power
                                     // toward positive.
-                                    density = Mathf.Min(Mathf.Min(Mathf.Abs(md), Mathf.Abs(du)), Mathf.Abs(perp2));
+                                    density = Mathf.Min(Mathf.Min(Mathf.Abs(xDist), Mathf.Abs(yDist)), Mathf.Abs(zDist));
                                     density *= sp.power > 0 ? 1 : -1;
 
-                                    if (inside || Mathf.Abs(density2) > Mathf.Abs(density))
+                                    if (inside || Mathf.Abs(sampleDensity) > Mathf.Abs(density))
                                     {
-                                        density2 = Mathf.Lerp(density2, -density * 0.5f, Mathf.Abs(sp.power));
+                                        sampleDensity = Mathf.Lerp(sampleDensity, -density * 0.5f, Mathf.Abs(sp.power));
                                     }
                                 }
-                                else if (nearby && density2 * sp.power >= 0)
+                                else if (nearby && sampleDensity * sp.power >= 0)
                                 {
                                     // Signed distance outside the box. With one margin negative it
                                     // is that margin, otherwise the length of the negative ones.
-                                    // du=-1 and perp2=-1 give -1.41.
-                                    if (md >= 0)
+                                    // yDist=-1 and zDist=-1 give -1.41.
+                                    if (xDist >= 0)
                                     {
-                                        if (du >= 0 && perp2 < 0)
+                                        if (yDist >= 0 && zDist < 0)
                                         {
-                                            density = perp2;
+                                            density = zDist;
                                         }
-                                        else if (perp2 >= 0 && du < 0)
+                                        else if (zDist >= 0 && yDist < 0)
                                         {
-                                            density = du;
+                                            density = yDist;
                                         }
-                                        else density = -Mathf.Sqrt(perp2 * perp2 + du * du);
+                                        else density = -Mathf.Sqrt(zDist * zDist + yDist * yDist);
                                     }
-                                    else if (du >= 0)
+                                    else if (yDist >= 0)
                                     {
-                                        if (perp2 >= 0)
+                                        if (zDist >= 0)
                                         {
-                                            density = md;
+                                            density = xDist;
                                         }
                                         else
                                         {
-                                            density = -Mathf.Sqrt(md * md + perp2 * perp2);
+                                            density = -Mathf.Sqrt(xDist * xDist + zDist * zDist);
                                         }
                                     }
-                                    else if (perp2 >= 0)
+                                    else if (zDist >= 0)
                                     {
-                                        density = -Mathf.Sqrt(md * md + du * du);
+                                        density = -Mathf.Sqrt(xDist * xDist + yDist * yDist);
                                     }
                                     else
                                     {
-                                        density = -new Vector3(perp2, du, md).magnitude;
+                                        density = -new Vector3(zDist, yDist, xDist).magnitude;
                                     }
 
                                     // Applied only where the shell is closer than the existing
                                     // value's magnitude.
-                                    if (-density < Mathf.Abs(density2))
+                                    if (-density < Mathf.Abs(sampleDensity))
                                     {
                                         density *= sp.power < 0 ? 1 : -1;
-                                        density2 = Mathf.Lerp(density2, density * 0.5f, Mathf.Abs(sp.power));
+                                        sampleDensity = Mathf.Lerp(sampleDensity, density * 0.5f, Mathf.Abs(sp.power));
                                     }
                                 }
                                 else
@@ -304,20 +303,20 @@ namespace Drareria
                                 }
                                 break;
                             case SculptBrushShapes.Sphere:
-                                Vector3 pq = point - localPoint;
-                                // Reaches 1.5 times the brush radius. With radius 4 (radiusM1 2),
+                                Vector3 diff = point - localPoint;
+                                // Reaches 1.5 times the brush radius. With radius 4 (halfRadius 2),
                                 // d=2 gives 1, d=4 gives 0, and d=5 gives -0.71 after halving.
-                                if (pq.magnitude < radiusM1 * 3)
+                                if (diff.magnitude < halfRadius * 3)
                                 {
-                                    density = Mathf.Sin(Mathf.PI * 0.5f * pq.magnitude / radiusM1) * radiusM1;
+                                    density = Mathf.Sin(Mathf.PI * 0.5f * diff.magnitude / halfRadius) * halfRadius;
                                     density *= 0.5f;
                                     if (density >= 0)
                                     {
-                                        density2 = Mathf.Lerp(density2, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
+                                        sampleDensity = Mathf.Lerp(sampleDensity, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
                                     }
-                                    else if (density < 0 && density2 * sp.power >= 0 && Mathf.Abs(density) < Mathf.Abs(density2))
+                                    else if (density < 0 && sampleDensity * sp.power >= 0 && Mathf.Abs(density) < Mathf.Abs(sampleDensity))
                                     {
-                                        density2 = Mathf.Lerp(density2, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
+                                        sampleDensity = Mathf.Lerp(sampleDensity, density * (sp.power > 0 ? -1 : 1), Mathf.Abs(sp.power));
                                         density = Mathf.Abs(density);
                                     }
                                 }
@@ -325,24 +324,24 @@ namespace Drareria
                         }
                         // The summed brush weight. Zero means nothing changed, so no rebuild
                         // happens.
-                        ad += Mathf.Abs(density);
+                        totalWeight += Mathf.Abs(density);
 
                         // The floor runs from -0.00001 at smoothness 0 to -1 at smoothness 1; 0.5
                         // gives about -0.5.
-                        density2 = Mathf.Clamp(density2, Mathf.Lerp(-0.00001f, -1f, sp.smoothness), 1f);
+                        sampleDensity = Mathf.Clamp(sampleDensity, Mathf.Lerp(-0.00001f, -1f, sp.smoothness), 1f);
 
-                        densityMap[index] = density2;
+                        densityMap[index] = sampleDensity;
                         // Color.Lerp clamps t, so a weight of 0.2 or more paints fully.
                         colors[x][y][z] = Color.Lerp(colors[x][y][z], sp.texturePaint, Mathf.Abs(density) * 5f);
                     }
                 }
             }
 
-            if (ad != 0.0f)
+            if (totalWeight != 0.0f)
             {
                 DIRTY = true;
                 // A large stroke zeroes the wait, so the collider is rebuilt right away.
-                if (Mathf.Abs(ad) > 10f)
+                if (Mathf.Abs(totalWeight) > 10f)
                 {
                     ColliderUpdateTimer = -1f;
                 }
@@ -389,16 +388,16 @@ namespace Drareria
 
             for (int i = 0; i < mCol.Length; i++)
             {
-                Vector3 mc = mPoints[i];
-                if (float.IsNaN(mc.x))
+                Vector3 vertex = mPoints[i];
+                if (float.IsNaN(vertex.x))
                     mCol[i] = Color.black;
                 else
                 {
                     // Vertices are block-local, so rounding picks the nearest sample.
                     // colors.Length serves all three axes because the grid is cubic.
-                    int cx = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(mc.x)));
-                    int cy = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(mc.y)));
-                    int cz = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(mc.z)));
+                    int cx = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(vertex.x)));
+                    int cy = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(vertex.y)));
+                    int cz = (int)Mathf.Min(colors.Length - 1, Mathf.Max(0f, Mathf.Round(vertex.z)));
                     // Keeps the alpha already on the mesh; a freshly made array has zero alpha.
                     float a = mCol[i].a;
                     mCol[i] = colors[cx][cy][cz];
