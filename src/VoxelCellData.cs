@@ -116,7 +116,7 @@ public class VoxelCellData : ScriptableObject
     public static VoxelCellData Load(string fileName)
     {
         VoxelSerializer vs = null;
-        VoxelCellData newThing = null;
+        VoxelCellData cellData = null;
         lock (VoxelSerializer.Instance)
         {
             Vector3 pos = Vector3.zero;
@@ -125,23 +125,18 @@ public class VoxelCellData : ScriptableObject
 
             if (vs != null && vs.colors != null && vs.oneDMap != null)
             {
-                newThing = GetNewVoxelCellData();
-                newThing.colors = new Color[vs.colors.Length];
-                Array.Copy(vs.colors, newThing.colors, vs.colors.Length);
-                newThing.oneDMap = new float[vs.oneDMap.Length];
-                Array.Copy(vs.oneDMap, newThing.oneDMap, vs.oneDMap.Length);
-                newThing.localScale = sc;
-                newThing.position = pos;
-                newThing.dimensions = vs.dimensions;
+                cellData = GetNewVoxelCellData();
+                cellData.colors = new Color[vs.colors.Length];
+                Array.Copy(vs.colors, cellData.colors, vs.colors.Length);
+                cellData.oneDMap = new float[vs.oneDMap.Length];
+                Array.Copy(vs.oneDMap, cellData.oneDMap, vs.oneDMap.Length);
+                cellData.localScale = sc;
+                cellData.position = pos;
+                cellData.dimensions = vs.dimensions;
             }
         }
 
-        if (newThing != null)
-        {
-            return newThing;
-        }
-
-        return null;
+        return cellData;
     }
 
     public static Color[][][] BuildColorArray(Vector3 _size, Color _default)

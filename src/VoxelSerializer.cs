@@ -196,23 +196,23 @@ public class VoxelSerializer : ISerializable
         }
 
         VoxelSerializer retVal = VoxelSerializer.Instance;
-        System.IO.Stream fileOut = null;
+        System.IO.Stream fileIn = null;
 
         try
         {
             fileName = persistentDataPath + "/" + fileName;
             if (System.IO.File.Exists(fileName))
             {
-                fileOut = System.IO.File.Open(fileName, FileMode.Open);
+                fileIn = System.IO.File.Open(fileName, FileMode.Open);
                 if (bformatter == null)
                 {
                     bformatter = new BinaryFormatter();
                     bformatter.Binder = new VersionDeserializationBinder();
                 }
-                retVal = (VoxelSerializer)(bformatter.Deserialize(fileOut));
+                retVal = (VoxelSerializer)(bformatter.Deserialize(fileIn));
                 position = retVal.position;
                 localScale = retVal.localScale;
-                fileOut.Close();
+                fileIn.Close();
                 return retVal;
             }
             else
@@ -240,9 +240,9 @@ public class VoxelSerializer : ISerializable
         {
             Debug.LogWarning(ioe.StackTrace + ", " + ioe.Message);
         }
-        if (fileOut != null)
+        if (fileIn != null)
         {
-            fileOut.Close();
+            fileIn.Close();
         }
         return null;
     }
