@@ -81,14 +81,14 @@ public class MeshSmoother {
 				// Six neighbour entries plus the vertex itself divide by 7. The uv and colour sums
 				// always start from the vertex's own value.
 				if(considerOriginalPosition){
-					pos = pos + ((Vector3)newVertices[i]);
-					newVertArray[i] = pos / ((float)list.Count + 1);
+					pos = pos + newVertices[i];
+					newVertArray[i] = pos / (list.Count + 1);
 				}else{
-					newVertArray[i] = pos / ((float)list.Count);
+					newVertArray[i] = pos / list.Count;
 				}
-				newUvArray[i] = uv / ((float)list.Count + 1);
+				newUvArray[i] = uv / (list.Count + 1);
 				if(smoothColors){
-					newColorArray[i]= col / ((float)list.Count + 1);
+					newColorArray[i]= col / (list.Count + 1);
 				}
 				
 			}else{
@@ -167,7 +167,7 @@ public class MeshSmoother {
 			newVerts[i] += verts[i];
 			// The vertex's own position joins the average. A vertex in 3 triangles divides by 7,
 			// and one in no triangle stays where it was.
-			newVerts[i] /= (float)(count[i] + 1);
+			newVerts[i] /= count[i] + 1;
 			
 		}
 		mesh.vertices = newVerts;

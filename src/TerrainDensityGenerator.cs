@@ -81,22 +81,22 @@ public class TerrainDensityGenerator : MonoBehaviour {
 		PlayerController.GetComponent<CharacterController>().enabled = true;
 	}
 	
-	public static float[][][] GetSubArray(float[][][] data, int inSize, int offsetX, int y, int z)
+	public static float[][][] GetSubArray(float[][][] data, int inSize, int offsetX, int offsetY, int offsetZ)
 	{
 		int width = Mathf.Min(data.Length - offsetX, inSize);
-		int height = Mathf.Min(data[0].Length - y, inSize);
-		int depth = Mathf.Min(data[0][0].Length - z, inSize);
+		int height = Mathf.Min(data[0].Length - offsetY, inSize);
+		int depth = Mathf.Min(data[0][0].Length - offsetZ, inSize);
 		
 		float[][][] ret = new float[width][][];
 		for (int x = 0; x < width; x++)
 		{
 			ret[x] = new float[height][];
-			for (int Y = 0; Y < height; Y++)
+			for (int y = 0; y < height; y++)
 			{
-				ret[x][Y] = new float[depth];
-				for (int Z = 0; Z < depth; Z++)
+				ret[x][y] = new float[depth];
+				for (int z = 0; z < depth; z++)
 				{
-					ret[x][Y][Z] = data[x + offsetX][Y + y][Z + z];
+					ret[x][y][z] = data[x + offsetX][y + offsetY][z + offsetZ];
 				}
 			}
 		}
@@ -122,7 +122,7 @@ public class TerrainDensityGenerator : MonoBehaviour {
 		{
 			// Each octave doubles the frequency, jittered ±5%. Example: lowest 0.02 gives about
 			// 0.04 and then 0.08.
-			frequencies[i] = LowestOctaveFrequency * Mathf.Pow(2, (float)i) * UnityEngine.Random.Range (0.95f, 1.05f);
+			frequencies[i] = LowestOctaveFrequency * Mathf.Pow(2, i) * UnityEngine.Random.Range (0.95f, 1.05f);
 		}
 		
 		for( int x = 0; x < densityMap.Length; x++) {
