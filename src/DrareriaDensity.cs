@@ -4,8 +4,6 @@ using Drareria;
 using LibNoise.Unity;
 using LibNoise.Unity.Generator;
 
-using M3DNoise = Noise3D;
-
 /// <summary>
 /// Procedural density: a base shape, warped and layered noise, all steered by a painted colour map
 /// (r height, g high octaves, b warp).
@@ -287,17 +285,17 @@ public class DrareriaDensity : DensityInterface
 
 					// Size and seed go into the shared Noise3D settings before the three tables
 					// are created from them.
-					if (M3DNoise.NoiseSize.x != noiseSize) {
-							M3DNoise.NoiseSize = Drareria.Triplet.one * noiseSize;
+					if (Noise3D.NoiseSize.x != noiseSize) {
+							Noise3D.NoiseSize = Drareria.Triplet.one * noiseSize;
 					}
 
-					M3DNoise.RandomSeed = RandomSeed;
+					Noise3D.RandomSeed = RandomSeed;
 
-					M3DNoise.clear ();
+					Noise3D.clear ();
 
-					noise = M3DNoise.NewNoise3D ();
-					noise2 = M3DNoise.NewNoise3D ();
-					noise3 = M3DNoise.NewNoise3D ();
+					noise = Noise3D.NewNoise3D ();
+					noise2 = Noise3D.NewNoise3D ();
+					noise3 = Noise3D.NewNoise3D ();
 						
 
 			}
