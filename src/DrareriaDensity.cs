@@ -200,19 +200,19 @@ public class DrareriaDensity : DensityInterface
 					_instance = FindObjectOfType(typeof(DrareriaDensity)) as DrareriaDensity;
 					if(_instance == null)
 					{
-						GameObject Terrain = null;
+						GameObject terrainObject = null;
 						// The component joins an existing DrareriaTerrain's GameObject, else a new
 						// one.
-						DrareriaTerrain missingTerrain = FindObjectOfType(typeof(DrareriaTerrain)) as DrareriaTerrain;
-						if(missingTerrain != null)
+						DrareriaTerrain existingTerrain = FindObjectOfType(typeof(DrareriaTerrain)) as DrareriaTerrain;
+						if(existingTerrain != null)
 						{
-							Terrain = missingTerrain.gameObject;
+							terrainObject = existingTerrain.gameObject;
 							
 							
 						} else {
-							Terrain = new GameObject("[DrareriaDensity]");
+							terrainObject = new GameObject("[DrareriaDensity]");
 						}
-						_instance = Terrain.AddComponent<DrareriaDensity>();
+						_instance = terrainObject.AddComponent<DrareriaDensity>();
 						if(!Application.isPlaying)
 						{
 						_instance.Awake();
@@ -411,12 +411,12 @@ public class DrareriaDensity : DensityInterface
 					density = 0;
 					break;
 			case DensityFunction.Rocks:
-					Vector3 radqrts = pos * Mathf.PI;
+					Vector3 radians = pos * Mathf.PI;
 					// The clamped sines make blobs in unit cubes with period 2 on each axis,
 					// peaking at 12 - 8 = 4 and falling to -8 between them.
-					density = Mathf.Clamp01 (Mathf.Sin (radqrts.x)) *
-			Mathf.Clamp01 (Mathf.Sin (radqrts.y)) *
-			Mathf.Clamp01 (Mathf.Sin (radqrts.z)) * 12 - 8;
+					density = Mathf.Clamp01 (Mathf.Sin (radians.x)) *
+			Mathf.Clamp01 (Mathf.Sin (radians.y)) *
+			Mathf.Clamp01 (Mathf.Sin (radians.z)) * 12 - 8;
 					break;
 			case DensityFunction.Planet:	
 					// E.g. radius 256 at distance 250 gives 6, solid.
@@ -441,7 +441,7 @@ public class DrareriaDensity : DensityInterface
 			if (UsePerlin) {
 					// A single generator scaled by the first strength and shifted down by half of
 					// it.
-					density += (float)(myPerlin.GetValue ((double)pos.x, (double)pos.y, (double)pos.z) * noiseStrengths [0]) - noiseStrengths [0] * 0.5f;
+					density += (float)(myPerlin.GetValue (pos.x, pos.y, pos.z) * noiseStrengths [0]) - noiseStrengths [0] * 0.5f;
 			} else {
 					// Split by InitWorkingVariables: the low octaves are warped by rot, and green
 					// scales the high ones.
@@ -488,8 +488,8 @@ public class DrareriaDensity : DensityInterface
 
 
 				float leftMix = 1 - xWeight;
-				float rightMix = 1 - yWeight;
-				return ((left_low * leftMix + right_low * xWeight) * rightMix + (left_high * leftMix + right_high * xWeight) * yWeight);
+				float lowMix = 1 - yWeight;
+				return ((left_low * leftMix + right_low * xWeight) * lowMix + (left_high * leftMix + right_high * xWeight) * yWeight);
 
 	}
 	#endregion
