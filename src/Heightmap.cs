@@ -78,9 +78,9 @@ public class Heightmap : DensityInterface
 		
 		
 		float leftMix = 1 - xWeight;
-		float rightMix = 1 - yWeight;
+		float lowMix = 1 - yWeight;
 		// Weights are the fractional parts, e.g. x = 2.25 mixes rows 2 and 3 at 0.75 and 0.25.
-		return ((left_low * leftMix + right_low * xWeight) * rightMix + (left_high * leftMix + right_high * xWeight) * yWeight);
+		return ((left_low * leftMix + right_low * xWeight) * lowMix + (left_high * leftMix + right_high * xWeight) * yWeight);
 
 	}
 
