@@ -337,8 +337,8 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
     {
         // This moves world bounds into key space, meaning local position divided by CellSize. A
         // local centre of (80, 0, 16) with CellSize 8 becomes (10, 0, 2).
-        area.center = transform.InverseTransformPoint(area.center) / (float)CellSize;
-        area.extents = transform.InverseTransformDirection(area.extents) / (float)CellSize;
+        area.center = transform.InverseTransformPoint(area.center) / CellSize;
+        area.extents = transform.InverseTransformDirection(area.extents) / CellSize;
         // Keys mark block origins, not centres, so two cells of padding catch blocks that start
         // outside the area but overlap it.
         area.extents += Vector3.one * 2.0f;
@@ -460,7 +460,7 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
         ////////////////////////////////////
         // Start next cell gen
         ////////////////////////////////////
-        playerPosition = new Vector3(-1, -1, -1) + (transform.InverseTransformPoint(playerController.transform.position) / (float)(CellSize));
+        playerPosition = new Vector3(-1, -1, -1) + (transform.InverseTransformPoint(playerController.transform.position) / CellSize);
 
         // The position set above is in cell units, shifted by -1 on each axis, and is a static
         // read by the worker threads.
@@ -494,7 +494,7 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
         Loom.RunAsync(() =>
         {
-            bool qc = false;
+            bool known = false;
             Vector3 check = Vector3.zero;
             while (Loom.terminate == false)
             {
@@ -516,13 +516,13 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
                         { check = cellsToGen[0]; }
 
                         lock (pagingCells)
-                        { qc = pagingCells.ContainsKey(check); }
+                        { known = pagingCells.ContainsKey(check); }
 
                         lock (workingStack)
-                        { qc = qc || workingStack.Contains(check); }
+                        { known = known || workingStack.Contains(check); }
 
                         // Cells can't be started twice.
-                        if (!qc)
+                        if (!known)
                         {
 
                             lock (workingStack)
@@ -802,7 +802,7 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
             // 2: Attempt to fetch all 26 neighbors, we should be in range
             try
             {
-                bool rc = false;
+                bool found = false;
                 for (int xx = x - 1; xx <= x + 1; xx++)
                 {
                     for (int yy = y - 1; yy <= y + 1; yy++)
@@ -815,9 +815,9 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
                             // Fetch neighbor
                             lock (pagingCells)
-                            { rc = pagingCells.TryGetValue(nid, out neighbor); }
+                            { found = pagingCells.TryGetValue(nid, out neighbor); }
 
-                            if (rc)
+                            if (found)
                             {
                                 block.AddNeighbor(neighbor);
                                 neighbor.AddNeighbor(block);
@@ -878,13 +878,13 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
                         recursiveGen = true;
                     }
 
-                    foreach (VoxelBlock ab in current.neighbors)
+                    foreach (VoxelBlock neighbor in current.neighbors)
                     {
                         // List.Contains is linear, so cost grows quadratically with affected
                         // blocks.
-                        if (queue.Contains(ab) == false && visited.Contains(ab) == false && sculpted.Contains(ab) == false)
+                        if (queue.Contains(neighbor) == false && visited.Contains(neighbor) == false && sculpted.Contains(neighbor) == false)
                         {
-                            queue.Add(ab);
+                            queue.Add(neighbor);
                         }
                     }
                 }
@@ -897,9 +897,9 @@ public class DrareriaTerrain : SavableTerrain, Drareria.VoxelBlockMessages
 
         if (recursiveGen == false)
         {
-            foreach (VoxelBlock vw in sculpted)
+            foreach (VoxelBlock block in sculpted)
             {
-                vw.DoSculpt(sp);
+                block.DoSculpt(sp);
             }
         }
     }
