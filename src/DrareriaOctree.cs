@@ -244,20 +244,20 @@ public class DrareriaOctree : DrareriaTerrain
         {
             lock (holdingQueue)
             {
-                foreach (Tuple<Vector3, float, Action> newThing in holdingQueue)
+                foreach (Tuple<Vector3, float, Action> entry in holdingQueue)
                 {
                     int ii = 0;
                     for (; ii < UpdateQueue.Count; ++ii)
                     {
-                        if (UpdateQueue[ii].Second < newThing.Second)
+                        if (UpdateQueue[ii].Second < entry.Second)
                         {
-                            UpdateQueue.Insert(ii, newThing);
+                            UpdateQueue.Insert(ii, entry);
                             break;
                         }
                     }
                     if (ii == UpdateQueue.Count)
                     {
-                        UpdateQueue.Add(newThing);
+                        UpdateQueue.Add(entry);
                     }
                 }
                 holdingQueue.Clear();
@@ -293,18 +293,18 @@ public class DrareriaOctree : DrareriaTerrain
         if (!queueBusy)
         {
             ProcessHoldingQueue();
-            float timeDisp = Time.deltaTime;
-            timeDisp = timeDisp > 0 ? timeDisp : 1;
-            int countMax = Mathf.CeilToInt(0.1f / timeDisp) + Loom.Current.maxThreadQueue / 4;
+            float frameTime = Time.deltaTime;
+            frameTime = frameTime > 0 ? frameTime : 1;
+            int countMax = Mathf.CeilToInt(0.1f / frameTime) + Loom.Current.maxThreadQueue / 4;
             for (int ii = 0, count = Math.Min(countMax, UpdateQueue.Count); ii < count; ++ii)
             {
-                Tuple<Vector3, float, Action> newThing;
+                Tuple<Vector3, float, Action> entry;
                 lock (UpdateQueue)
                 {
-                    newThing = UpdateQueue[0];
+                    entry = UpdateQueue[0];
                     UpdateQueue.RemoveAt(0);
                 }
-                newThing.Third();
+                entry.Third();
             }
         }
     }
