@@ -494,15 +494,15 @@ public class OctreeBlock : MonoBehaviour, VoxelBlockMessages
 			)); 
 
 		// Starts at 1 and picks the first level whose threshold is at least the scale magnitude,
-		// using material x - 1. If none matches, the materials that Go set at once stay. Shadows
+		// using material level - 1. If none matches, the materials that Go set at once stay. Shadows
 		// are turned off from level 3 onward.
-		for(int x = 1; x < DrareriaOctree.instance.LODLevels.Length; x++)
+		for(int level = 1; level < DrareriaOctree.instance.LODLevels.Length; level++)
 		{
-			if(transform.lossyScale.magnitude <= DrareriaOctree.instance.LODLevels[x])
+			if(transform.lossyScale.magnitude <= DrareriaOctree.instance.LODLevels[level])
 			{
 				Renderer r = this.GetComponent<Renderer>();
-				r.material = DrareriaOctree.instance.LODMaterials[x - 1];
-				if(x > 2)
+				r.material = DrareriaOctree.instance.LODMaterials[level - 1];
+				if(level > 2)
 				{
 					r.receiveShadows = false;
 				}
