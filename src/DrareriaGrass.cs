@@ -17,7 +17,7 @@ public class DrareriaGrass : MonoBehaviour {
 	public float PlantingDistance = 20f;
 	public float PlantingBlockSize = 16f;
 	private int plantingRadius;
-	private float plantingBlockSize_1,plantingBlockSize_2;
+	private float inverseBlockSize,halfBlockSize;
 	public Vector4 Wind = new Vector4 (0.85f, 0.075f, 0.4f, 0.5f);
 	public float WindFrequency = 0.75f;
 	public float WaveSizeForGrassshader = 10f;
@@ -34,9 +34,9 @@ public class DrareriaGrass : MonoBehaviour {
 		// Block size is kept at least 1 so its reciprocal stays finite. With distance 20 and size
 		// 16, the radius is round(1.25) = 1, a 3 by 3 ring of squares.
 		PlantingBlockSize = Mathf.Max (PlantingBlockSize,1f);
-		plantingBlockSize_1 = 1f/PlantingBlockSize;
-		plantingBlockSize_2 = PlantingBlockSize*0.5f;
-		plantingRadius = Mathf.RoundToInt (PlantingDistance*plantingBlockSize_1);
+		inverseBlockSize = 1f/PlantingBlockSize;
+		halfBlockSize = PlantingBlockSize*0.5f;
+		plantingRadius = Mathf.RoundToInt (PlantingDistance*inverseBlockSize);
 		// The terrain is looked up only when no DrareriaOctree exists. Otherwise myTerrain stays
 		// null and squares are found by sphere casts.
 		if(!FindObjectOfType(typeof(DrareriaOctree)))
@@ -65,31 +65,31 @@ public class DrareriaGrass : MonoBehaviour {
 			System.Random rand = new System.Random();
 			// verts holds pairs of a root position and its up normal, so its count must be even.
 			// Each pair becomes one quad of four vertices.
-			List<Vector3> Verts = new List<Vector3>(verts.Count*2);
+			List<Vector3> quadVerts = new List<Vector3>(verts.Count*2);
 			List<Vector3> norms = new List<Vector3>(verts.Count*2);
 			List<int> tris = new List<int>(verts.Count*3);
 			List<Vector2> uvs = new List<Vector2>(verts.Count*2);
 			List<Vector2> uv2 = new List<Vector2>(verts.Count*2);
 			// The vertex count grows by 4, so the last pass starts at 64996 and a mesh holds at
 			// most 65000 vertices, under the 65535 limit of 16-bit indices.
-			for(int i = 0; i < verts.Count && Verts.Count < 64998; i += 2)
+			for(int i = 0; i < verts.Count && quadVerts.Count < 64998; i += 2)
 			{
 				Vector3 v = verts[i];
 				Vector3 up = verts[i+1];
-				int h = Verts.Count;
+				int first = quadVerts.Count;
 				// All four corners share the root point and normal. Only uv and uv2 tell them
 				// apart.
 				for(int q = 0; q < 4; q++)
 				{
-					Verts.Add(v);
+					quadVerts.Add(v);
 					norms.Add(up);
 				}
-				tris.Add(h);
-				tris.Add(h+2);
-				tris.Add(h+1);
-				tris.Add(h);
-				tris.Add(h+3);
-				tris.Add(h+2);
+				tris.Add(first);
+				tris.Add(first+2);
+				tris.Add(first+1);
+				tris.Add(first);
+				tris.Add(first+3);
+				tris.Add(first+2);
 				uvs.Add(Vector2.zero);
 				uvs.Add(new Vector2(1,0));
 				uvs.Add(Vector2.one);
@@ -101,7 +101,7 @@ public class DrareriaGrass : MonoBehaviour {
 				uv2.Add(new Vector2(1,(float)(rand.NextDouble()-0.5)*GrassHeightVariation+1));
 				uv2.Add(new Vector2(0,(float)(rand.NextDouble()-0.5)*GrassHeightVariation+1));
 			}
-			Color[] colors = new Color[Verts.Count];
+			Color[] colors = new Color[quadVerts.Count];
 			for(int i = 0; i < colors.Length; i++)
 				colors[i] = Color.white;
 			Loom.QueueOnMainThread (delegate() {
@@ -111,7 +111,7 @@ public class DrareriaGrass : MonoBehaviour {
 				MeshRenderer mr = go.AddComponent(typeof(MeshRenderer)) as MeshRenderer;
 				mr.materials = GetComponent<Renderer>().materials;
 				Mesh m = new Mesh();
-				m.vertices = Verts.ToArray();
+				m.vertices = quadVerts.ToArray();
 				m.triangles = tris.ToArray();
 				m.uv = uvs.ToArray();
 				m.uv2 = uv2.ToArray();
@@ -172,7 +172,7 @@ public class DrareriaGrass : MonoBehaviour {
 		{
 			// Squares are rescanned only when the player enters a new grid cell. y is then zeroed
 			// so squares are keyed by x and z alone.
-			Triplet center = new Triplet(player.position*plantingBlockSize_1);
+			Triplet center = new Triplet(player.position*inverseBlockSize);
 			if(!center.Equals(prevPosition))
 			{
 				prevPosition = center;
@@ -211,17 +211,16 @@ public class DrareriaGrass : MonoBehaviour {
 
 	private void CullSquares(Triplet center)
 	{
-		Triplet c = center;
 		List<Triplet> toRemove = new List<Triplet>();
 		// This is a squared cell distance. A radius of 1 gives 2, so diagonal neighbours stay and
 		// anything farther is dropped.
-		float prad = plantingRadius*plantingRadius*2f;
+		float maxSqrDistance = plantingRadius*plantingRadius*2f;
 		// Keys are gathered first, since removing entries inside the foreach would throw.
 		lock(gridSquares)
 		{
 			foreach(Triplet trip in gridSquares.Keys)
 			{
-				if((trip-c).sqrMagnitude > prad)
+				if((trip-center).sqrMagnitude > maxSqrDistance)
 				{
 					toRemove.Add(trip);
 				}
@@ -250,10 +249,10 @@ public class DrareriaGrass : MonoBehaviour {
 		}
 	}
 
-	private void SweepSquare(Triplet id,float x,float y, float z, bool HaveRT)
+	private void SweepSquare(Triplet id,float x,float y, float z, bool haveTerrain)
 	{
 		Collider[] cols = null;
-		if(HaveRT == false)
+		if(haveTerrain == false)
 		{
 			RaycastHit[] hits = new RaycastHit[0];
 			// The cast starts PlantingDistance above the player's height and travels twice that
@@ -291,7 +290,7 @@ public class DrareriaGrass : MonoBehaviour {
 						MyMatrix = col.transform.localToWorldMatrix;
 						MyRot = col.transform.rotation;
 						// The rect is centred on the square: size 16 at x = 32 spans 24 to 40.
-						Rect bounds = new Rect(x-plantingBlockSize_2,z-plantingBlockSize_2,PlantingBlockSize,PlantingBlockSize);
+						Rect bounds = new Rect(x-halfBlockSize,z-halfBlockSize,PlantingBlockSize,PlantingBlockSize);
 						geometry.AddRange (CullTriangles (bounds,ref triangles,ref normals,ref vertices,MyMatrix,MyRot));
 					}
 				}
@@ -427,7 +426,7 @@ public class DrareriaGrass : MonoBehaviour {
 		return points;
 	}
 													   
-	private Vector3 PlantOnTriangle(Vector3 x, Vector3 y, Vector3 z, ref System.Random rand)
+	private Vector3 PlantOnTriangle(Vector3 a, Vector3 b, Vector3 c, ref System.Random rand)
 	{
 		float alpha = (float)rand.NextDouble();
 		float beta = (float)rand.NextDouble();
@@ -438,6 +437,6 @@ public class DrareriaGrass : MonoBehaviour {
 			alpha = 1-alpha;
 			beta = 1-beta;
 		}
-		return x+(y-x)*alpha+(z-x)*beta;
+		return a+(b-a)*alpha+(c-a)*beta;
 	}
 }
