@@ -50,7 +50,7 @@ public class TextureLoader : DensityInterface {
 		
 		int numImages = textures.Length;
 		
-		Texture2D baseImage = (Texture2D)textures [0];
+		Texture2D baseImage = textures [0];
 		// The buffer is sized from the first image, so every slice must match its size.
 		int dataCount = baseImage.width * baseImage.height;
 		dataCount *= numImages;
@@ -64,7 +64,7 @@ public class TextureLoader : DensityInterface {
 		int j = 0;
 		for (int imageIndex = 0; imageIndex < numImages; imageIndex ++) {
 			
-			baseImage = (Texture2D)textures [imageIndex];
+			baseImage = textures [imageIndex];
 			Color32[] colors = baseImage.GetPixels32 ();
 			for (int h = 0; h < colors.Length; h++) {
 				float voxel = 0;
