@@ -499,21 +499,21 @@ public class DrareriaDensity : DensityInterface
 	/// Copies up to inSize per axis from the offsets, shortened at edges (length 40, offset 32,
 	/// inSize 16 gives 8). Lengths for y and z come from data[0], so the array must be rectangular.
 	/// </summary>
-	public static T[][][] GetSubArray<T>( T[][][] data, int inSize, int offsetX, int y, int z)
+	public static T[][][] GetSubArray<T>( T[][][] data, int inSize, int offsetX, int offsetY, int offsetZ)
 	{
 		
 		int xLen = Mathf.Min (data.Length - offsetX, inSize);
-		int yLen = Mathf.Min (data [0].Length - y, inSize);
-		int zLen = Mathf.Min (data [0] [0].Length - z, inSize);
+		int yLen = Mathf.Min (data [0].Length - offsetY, inSize);
+		int zLen = Mathf.Min (data [0] [0].Length - offsetZ, inSize);
 		
 		
 		T[][][] arrayOut = new T[xLen] [][];
 		for (int x = 0; x < xLen; x++) {
 			arrayOut [x] = new T[yLen] [];
-			for (int y2 = 0; y2 < yLen; y2++) {
-				arrayOut [x] [y2] = new T[zLen];
-				for (int z2 = 0; z2 < zLen; z2++) {
-					arrayOut [x] [y2] [z2] = data [x + offsetX] [y2 + y] [z2 + z];
+			for (int y = 0; y < yLen; y++) {
+				arrayOut [x] [y] = new T[zLen];
+				for (int z = 0; z < zLen; z++) {
+					arrayOut [x] [y] [z] = data [x + offsetX] [y + offsetY] [z + offsetZ];
 				}
 			}
 		}
